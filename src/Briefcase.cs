@@ -175,7 +175,13 @@ namespace DealOrNoDeal
                 briefcaseFrontPart.DOLocalRotate(targetRotation, openingTime / 2, RotateMode.Fast)
                 .SetDelay(0.7f).OnComplete(() =>
                 {
-                    briefcaseFrontPart.DOLocalRotate(briefcaseOpenedRotation, openingTime / 2, RotateMode.Fast);
+                    briefcaseFrontPart.DOLocalRotate(briefcaseOpenedRotation, openingTime / 2, RotateMode.Fast)
+                    .OnComplete(() =>
+                    {
+                        isCaseOpened = true;
+                        briefcaseOpeningProcess.Opened();
+                        briefcaseOpeningProcess.Success();
+                    });
                 });
             }
 

@@ -97,6 +97,7 @@ namespace DealOrNoDeal
         {
             Application.targetFrameRate = 60;
             currentGameState = GameState.Introduction;
+            instantiateBriefcases();
         }
 
         private void Update()
@@ -112,6 +113,7 @@ namespace DealOrNoDeal
         public void StartGame(bool fakeGame, IGameViewPresentable gameViewPresentable)
         {
             this.gameViewPresentable = gameViewPresentable;
+            televisionHostController.GameViewPresentable = gameViewPresentable;
             playerReward = 0;
 
             gameEnvironmentModel.gameObject.SetActive(true);
@@ -366,7 +368,7 @@ namespace DealOrNoDeal
             // uses the value read before the opening animation.
             if (caseValue > 500000) isGoodRound = false;
 
-            cases[caseIndex - 1].OpenBriefCaseWithModel().OnBriefcaseOpened(() =>
+            cases[caseIndex - 1].OpenBriefCaseWithModel(1f).OnBriefcaseOpened(() =>
             {
                 soundManager.PlayBriefcaseOpenedSound(caseValue);
                 televisionHostController.PlayBriefcaseOpenedSound(caseValue);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DCCommons;
-using UnityEngine.SocialPlatforms;
 
 namespace DealOrNoDeal
 {

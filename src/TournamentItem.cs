@@ -1,5 +1,3 @@
-using DCCommons.JsonStructures;
-using MiniJSON;
 
 namespace DealOrNoDeal
 {

@@ -1,5 +1,5 @@
 using DCCommons.UI;
-using Common.DCCommons.UI.MVP;
+using DCCommons.UI.MVP;
 using DealOrNoDeal.UI.Views;
 using UnityEngine;
 

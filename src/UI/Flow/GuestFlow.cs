@@ -1,12 +1,9 @@
 using System;
 using DCCommons.UI.Flow;
-using DCCommons.Utils.AsyncTask;
-using DealOrNoDeal.Networking.Model;
+using DCCommons.Utils;
 using DealOrNoDeal.Networking.Rest.Service;
-using DealOrNoDeal.Project;
 using DealOrNoDeal.UI.Popups;
 using DealOrNoDeal.UI.Views;
-using CaltaBex.Project;
 using CaltaBex.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;

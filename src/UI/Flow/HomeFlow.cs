@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DCCommons.SystemInformation;
 using DCCommons.UI.Flow;
 using DCCommons.Utils;
 using DealOrNoDeal.Networking.Rest.Response;

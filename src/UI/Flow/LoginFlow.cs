@@ -2,7 +2,6 @@ using System;
 using DCCommons.UI.Flow;
 using DealOrNoDeal.Networking.Rest.Service;
 using DealOrNoDeal.UI.Popups;
-using DealOrNoDeal.UI.Popups.Window;
 using DealOrNoDeal.UI.Views;
 using CaltaBex.Utils;
 using UnityEngine;

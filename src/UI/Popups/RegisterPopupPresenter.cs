@@ -82,6 +82,7 @@ namespace DealOrNoDeal.UI.Popups
         public void SetData(bool soundFxState, bool isBeatBanker)
         {
             View.SetData(soundFxState, isBeatBanker);
+            tournamentService.DownloadTournaments().OnSuccess(setPrizeInfo);
         }
     }
 }

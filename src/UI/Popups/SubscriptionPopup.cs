@@ -55,6 +55,7 @@ namespace DealOrNoDeal.UI.Popups
             appleDetails.gameObject.SetActive(false);
             restoreButton.gameObject.SetActive(false);
             subscribeButton.onClick.AddListener(onClickSubscribeButton);
+            subscribeButton.onClick.AddListener(() => CodelessIAPStoreListener.Instance.InitiatePurchase(subscriptionID, OnPurchaseCompleted, OnPurchaseFailed));
             cancelButton.onClick.AddListener(onClickCancelButton);
             restoreButton.onClick.AddListener(onClickRestoreButton);
         }

@@ -1,4 +1,4 @@
-using Common.DCCommons.UI.MVP;
+using DCCommons.UI.MVP;
 using UnityEngine;
 using UnityEngine.UI;
 

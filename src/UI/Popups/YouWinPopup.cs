@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Common.DCCommons.UI.MVP;
+using DCCommons.UI.MVP;
 using DCCommons.Utils;
 using DG.Tweening;
 using TMPro;

@@ -1,4 +1,4 @@
-using Common.DCCommons.UI.MVP;
+using DCCommons.UI.MVP;
 using DCCommons.Utils;
 using DG.Tweening;
 using UnityEngine;
@@ -53,6 +53,7 @@ namespace DealOrNoDeal.UI.Views
         {
             isErrorShown = state;
             errorText.text = message;
+            errorTransform.DOKill();
             if (state)
             {
                 errorTransform.gameObject.SetActive(true);

@@ -4,8 +4,8 @@ using DCCommons.Networking.Rest.Config;
 namespace DealOrNoDeal.Networking.Rest.Config
 {
     /// <summary>
-    /// Server settings used when ConnectionState is Local; the address only resolves on the local
-    /// network.
+    /// Server settings used when ConnectionState is Local; the base URL comes from the
+    /// DOND_SERVER_URL environment variable, with the local-network address as fallback.
     /// </summary>
     public class LocalConfig : DCRestConfig
     {
@@ -13,7 +13,7 @@ namespace DealOrNoDeal.Networking.Rest.Config
 
         public string BaseUrl
         {
-            get { return BASE_URL; }
+            get { return System.Environment.GetEnvironmentVariable("DOND_SERVER_URL") ?? BASE_URL; }
         }
 
         public Dictionary<string, object> GlobalQueryParams

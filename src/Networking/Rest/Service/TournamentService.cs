@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DCCommons.Networking.Rest;
-using DCCommons.Networking.Rest.Exceptions;
 using DCCommons.Utils;
-using DCCommons.ViewController;
 using DealOrNoDeal.Networking.Rest.Requests;
 using DealOrNoDeal.Networking.Rest.Response;
 using UnityEngine.Events;
-using UnityEngine.SocialPlatforms;
 
 namespace DealOrNoDeal.Networking.Rest.Service
 {
