@@ -439,6 +439,8 @@ namespace UnityEngine
         {
             try
             {
+                // This machine has no outside network: only loopback addresses are fetched.
+                if (!new Uri(url).IsLoopback) throw new HttpRequestException("Not reachable from here: " + url);
                 using (HttpResponseMessage response = await client.GetAsync(url).ConfigureAwait(false))
                 {
                     data = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
