@@ -115,7 +115,7 @@ namespace DealOrNoDeal.Player
 
         public void Wait(float seconds) { Engine.Run(seconds); }
 
-        /// <summary>The shown views, then the popups over them: texts, input fields and buttons.</summary>
+        /// <summary>The shown views, then the popups over them: texts, input fields, buttons and toggles; then shown web views.</summary>
         public string Screen()
         {
             StringBuilder sb = new StringBuilder();
@@ -133,8 +133,13 @@ namespace DealOrNoDeal.Player
                         if (!string.IsNullOrEmpty(text)) sb.Append("  ").Append(go.name).Append(": ").Append(oneLine(text)).Append('\n');
                         if (c is InputField) sb.Append("  ").Append(go.name).Append(" (input): ").Append(oneLine(((InputField)c).text)).Append('\n');
                         if (c is Button) sb.Append("  [").Append(go.name).Append(((Button)c).IsInteractable() ? "" : " (disabled)").Append("]\n");
+                        if (c is Toggle) sb.Append("  [").Append(go.name).Append(((Toggle)c).isOn ? ": on" : ": off").Append("]\n");
                     }
                 }
+            }
+            foreach (UniWebView web in UnityEngine.Object.FindObjectsOfType<UniWebView>())
+            {
+                if (web.IsShown) sb.Append("== UniWebView ==\n  url: ").Append(web.Url).Append('\n');
             }
             return sb.ToString();
         }
@@ -166,10 +171,10 @@ namespace DealOrNoDeal.Player
         }
 
         /// <summary>The active object of that name (or any, with includeInactive): the topmost popup's first, then the
-        /// view's, then the 3D scene's.</summary>
+        /// topmost view's (a view still hiding lies under the new one), then the 3D scene's.</summary>
         public GameObject Find(string name, bool includeInactive = false)
         {
-            foreach (Transform root in children(Scene.PopupContainer).Reverse().Concat(children(Scene.ViewContainer)))
+            foreach (Transform root in children(Scene.PopupContainer).Reverse().Concat(children(Scene.ViewContainer).Reverse()))
             {
                 GameObject found = tree(root.gameObject, includeInactive).FirstOrDefault(g => g.name == name);
                 if (found != null) return found;

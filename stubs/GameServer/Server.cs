@@ -320,6 +320,7 @@ namespace GameServer
             player.Email = email;
             player.Password = password;
             player.Username = username;
+            player.Newsletter = (bool?)body["newsletter"] ?? false;
         }
 
         private object login(Call call)
@@ -352,6 +353,7 @@ namespace GameServer
                 player.FirstName = "Player" + player.Id;
                 player.LastName = "Facebook";
                 player.Username = player.FirstName;
+                player.Newsletter = (bool?)call.Body["newsletter"] ?? false;
             }
             return signedIn(call, player);
         }
@@ -412,6 +414,7 @@ namespace GameServer
             if (own)
             {
                 json["email"] = player.Email;
+                json["newsletter"] = player.Newsletter;
                 json["availablePlays"] = player.Plays;
                 json["availablePlaysNextUpdateTime"] = player.NextPlay ?? now;
                 json["subscriptionExpireDate"] = player.SubscriptionExpire;
@@ -720,6 +723,7 @@ namespace GameServer
             public string FacebookToken;
             public long FbId;
             public bool Guest;
+            public bool Newsletter;
             public int Plays;
             public DateTime? NextPlay;
             public long TotalWin;
