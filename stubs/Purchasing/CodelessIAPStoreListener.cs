@@ -98,6 +98,12 @@ namespace UnityEngine.Purchasing
             Debug.Log("IAP test marked " + productId + " paid until " + expires.ToUniversalTime().ToString("u"));
         }
 
+        /// <summary>TEST-ONLY: takes back a test's TestMarkPaid, so the product is unpaid again.</summary>
+        public static void TestMarkUnpaid(string productId)
+        {
+            Instance.GetProduct(productId).receipt = null;
+        }
+
         private class Extensions : IExtensionProvider, IGooglePlayStoreExtensions
         {
             private readonly Dictionary<string, Product> products;

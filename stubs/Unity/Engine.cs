@@ -566,13 +566,14 @@ namespace UnityEngine
         LinuxPlayer = 13
     }
 
-    /// <summary>The application; the host may set the platform (Android by default).</summary>
+    /// <summary>The application; the host may set the platform (Android by default). OpenedURLs lists the URLs opened.</summary>
     public static class Application
     {
         public static RuntimePlatform platform = RuntimePlatform.Android;
         public static int targetFrameRate = -1;
+        public static readonly List<string> OpenedURLs = new List<string>();
 
-        public static void OpenURL(string url) { Console.WriteLine("Application.OpenURL: " + url); }
+        public static void OpenURL(string url) { OpenedURLs.Add(url); Console.WriteLine("Application.OpenURL: " + url); }
     }
 
     /// <summary>The screen size in pixels; the host may set it (a 1080x1920 portrait phone by default).</summary>

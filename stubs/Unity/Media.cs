@@ -487,14 +487,17 @@ namespace UnityEngine.Analytics
         UnsupportedPlatform
     }
 
-    /// <summary>Custom analytics events are printed.</summary>
+    /// <summary>Custom analytics events are printed; SentEvents lists their names.</summary>
     public static class Analytics
     {
+        public static readonly List<string> SentEvents = new List<string>();
+
         public static AnalyticsResult CustomEvent(string customEventName) { return CustomEvent(customEventName, null); }
 
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             string data = eventData == null ? "" : " {" + string.Join(", ", eventData.Select(p => p.Key + ": " + p.Value)) + "}";
+            SentEvents.Add(customEventName);
             Console.WriteLine("Analytics.CustomEvent: " + customEventName + data);
             return AnalyticsResult.Ok;
         }
