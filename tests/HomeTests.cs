@@ -1,8 +1,11 @@
+using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Assets.SimpleAndroidNotifications;
 using CaltaBex.Utils;
 using DealOrNoDeal.Player;
 using DealOrNoDeal.UI;
+using Newtonsoft.Json.Linq;
 using DealOrNoDeal;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -86,7 +89,7 @@ public class HomeTests
             host.Wait(1);
             Assert.Contains("messageText: PaymentDeclined", host.Screen());
             Assert.DoesNotContain("SubscriptionPopup", host.Screen());
-            Assert.False(Object.FindObjectsOfType<BriefcaseLoading>(true)[0].gameObject.activeSelf);
+            Assert.False(UnityEngine.Object.FindObjectsOfType<BriefcaseLoading>(true)[0].gameObject.activeSelf);
             Tap(host, "okButton");
 
             CodelessIAPStoreListener.TestMarkPaid("dond_noads_sub", System.DateTime.UtcNow.AddDays(30));
@@ -142,6 +145,135 @@ public class HomeTests
             Tap(host, "settingsButton", "musicToggleClick");
             Assert.True(Resolve<SoundManager>().MusicState);
             Assert.True(MusicPlaying(host));
+        }
+    }
+
+    [Fact]
+    public void ProfileSendsAFullAddressFirstAsNewThenAsAnUpdateAndChangesThePasswordWithTheRightOldOne()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = Home(run);
+            Tap(host, "profileSettingsButton", "myAddressButton");
+            host.Type("addressInputField", "1 Main St");
+            host.Type("cityInputField", "Springfield");
+            Tap(host, "submitButton");
+            Assert.Contains("messageText: Please fill in your name, address, city and zip code.", host.Screen());
+            Tap(host, "okButton");
+            host.Type("zipCodeInputField", "12345");
+            host.Type("firstNameInputField", "Ann");
+            host.Type("lastNameInputField", "Lee");
+            Tap(host, "submitButton");
+            host.Wait(1);
+            JObject sent = Api(run, "GET", "player/profile/deliver/info");
+            Assert.Equal("Springfield", (string)sent["city"]);
+
+            host = run.Start();
+            host.Wait(1);
+            Tap(host, "profileSettingsButton", "myAddressButton");
+            Assert.Contains("cityInputField (input): Springfield\n  stateInputField (input): \n  zipCodeInputField (input): 12345", host.Screen());
+            host.Type("cityInputField", "Toronto");
+            Tap(host, "caButton", "submitButton");
+            host.Wait(1);
+            JObject updated = Api(run, "GET", "player/profile/deliver/info");
+            Assert.Equal((int)sent["id"], (int)updated["id"]);
+            Assert.Equal("Toronto", (string)updated["city"]);
+            Assert.Equal("CA", (string)updated["country"]);
+
+            Tap(host, "profileSettingsButton", "changePasswordButton");
+            host.Type("oldPasswordInputField", "wrong");
+            host.Type("newPasswordInputField", "pw2");
+            Tap(host, "changeButton");
+            host.Wait(1);
+            Assert.Contains("messageText: Old password is incorrect", host.Screen());
+            Tap(host, "okButton");
+            host.Type("oldPasswordInputField", "pw");
+            Tap(host, "changeButton");
+            host.Wait(1);
+            Assert.Contains("messageText: Your password has been changed", host.Screen());
+            Assert.True(Send(run, "POST", "player/login", new { email = "ann@example.com", password = "pw2" }).IsSuccessStatusCode);
+        }
+    }
+
+    [Fact]
+    public void WinnersListFromPrizesAndHomeShowsPagesAndTheTotalMyTournamentsShowsMyEntries()
+    {
+        using (var run = new GameRun(tournamentSeconds: 3))
+        {
+            Host host = Home(run);
+            string bob = OtherPlayer(run, "bob@example.com", "Bob");
+            for (int cycle = 0; cycle < 4; cycle++)
+            {
+                int[] rounds = Rounds(run);
+                foreach (int round in rounds)
+                {
+                    Enter(run, null, round, 10);
+                }
+                Enter(run, bob, rounds[0], 20);
+                EndRounds(run);
+            }
+            Tap(host, "playButton");
+            host.Wait(4);
+            Assert.Equal(3, Regex.Matches(host.Screen(), "prizeDrawingInText: Ended\n  \\[prizeButton \\(disabled\\)\\]").Count);
+            Tap(host, "winnersButton");
+            host.Wait(1);
+
+            Func<string, int> count = text => Regex.Matches(host.Screen(), text).Count;
+            Assert.Contains("titleText: Winners\n  totalAmountText: $8,200", host.Screen());
+            Assert.Equal(10, count("prizeText: "));
+            Assert.Equal(3, count("playerText: Bob"));
+            Tap(host, "moreButton");
+            host.Wait(1);
+            Assert.Equal(12, count("prizeText: "));
+            Assert.DoesNotContain("moreButton", host.Screen());
+            Tap(host, "backButton");
+            host.Wait(1);
+            Assert.Equal("HomeView", TopView(host));
+
+            Tap(host, "winnersListButton");
+            host.Wait(1);
+            Assert.Equal(10, count("playerText: "));
+            Tap(host, "backButton", "profileSettingsButton", "myEnteredTournamentsButton");
+            host.Wait(1);
+            Assert.Contains("titleText: My Tournaments", host.Screen());
+            Assert.Equal(10, count("playerText: Ann\n  entriesText: 10\n"));
+        }
+    }
+
+    [Fact]
+    public void FinishedTournamentsShowEachWonPrizeInTurnThenTheAddressOrTheOtherWinnerWithTheWinnersList()
+    {
+        using (var run = new GameRun(tournamentSeconds: 3))
+        {
+            Home(run);
+            string bob = OtherPlayer(run, "bob@example.com", "Bob");
+            int[] rounds = Rounds(run);
+            Enter(run, null, rounds[0], 500);
+            Enter(run, null, rounds[1], 100);
+            Enter(run, null, rounds[2], 50);
+            Enter(run, bob, rounds[1], 900);
+            EndRounds(run);
+            Func<string> unseen = () => Send(run, "GET", "player/tournaments/unseen").Content.ReadAsStringAsync().Result;
+
+            Host host = run.Start();
+            host.Wait(1);
+            Assert.Contains("totalWonText: $1,250", host.Screen());
+            Assert.Contains("== MyWonTournamentPopup(Clone) ==\n  prizeNameText: Wireless Headphones", host.Screen());
+            Assert.DoesNotContain("\"tournament\":{\"id\":" + rounds[2] + ",", unseen());
+            Tap(host, "wowButton");
+            Assert.Contains("== MyWonTournamentPopup(Clone) ==\n  prizeNameText: $1,000 Cash", host.Screen());
+            Tap(host, "wowButton");
+            host.Wait(1);
+            Assert.Contains("== AddressPopup(Clone) ==", host.Screen());
+            Assert.Equal(1, JArray.Parse(unseen()).Count);
+
+            host = run.Start();
+            host.Wait(1);
+            Assert.Contains("prizeName: Smart TV\n  winnerName: Bob", host.Screen());
+            Tap(host, "winnersButton");
+            host.Wait(1);
+            Assert.Equal("WinnersListView", TopView(host));
+            Assert.Contains("titleText: Winners", host.Screen());
         }
     }
 }
