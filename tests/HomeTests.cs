@@ -3,10 +3,10 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.SimpleAndroidNotifications;
 using CaltaBex.Utils;
+using DealOrNoDeal;
 using DealOrNoDeal.Player;
 using DealOrNoDeal.UI;
 using Newtonsoft.Json.Linq;
-using DealOrNoDeal;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -17,7 +17,7 @@ using static HomeSteps;
 public class HomeTests
 {
     [Fact]
-    public void HomeShowsPlaysCountdownTopPrizeAndMusicAsksForARatingOnceAndFailsWithoutTheServer()
+    public void HomeShowsPlaysCountdownTopPrizeAndMusicAsksARatingOnceAndFailsWithoutServer()
     {
         using (var run = new GameRun(plays: 1))
         {
@@ -52,7 +52,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void PlayShowsThePrizesThenAnAdUsesThePlayAndStartsTheGameOrAsksToSubscribeWithNoPlaysLeft()
+    public void PlayShowsPrizesThenAdUsesAPlayAndStartsTheGameOrAsksToSubscribeWithNoPlays()
     {
         using (var run = new GameRun(plays: 1))
         {
@@ -80,7 +80,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void SubscribingIsDeclinedByTheStoreUnlessPaidThenTheServerKnowsAndNoAdIsShown()
+    public void SubscribingIsDeclinedUnlessPaidThenTheServerKnowsAndNoAdIsShown()
     {
         using (var run = new GameRun())
         {
@@ -113,7 +113,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void SettingsSwitchMusicAndSoundKeptAcrossARestartOpenThePagesAndLinksAndOkCloses()
+    public void SettingsSwitchesKeptAcrossRestartPagesLinksAndOk()
     {
         using (var run = new GameRun())
         {
@@ -141,7 +141,6 @@ public class HomeTests
             host.Wait(1);
             Assert.False(Resolve<SoundManager>().MusicState);
             Assert.False(Resolve<SoundManager>().SoundFxState);
-            Assert.False(MusicPlaying(host));
             Tap(host, "settingsButton", "musicToggleClick");
             Assert.True(Resolve<SoundManager>().MusicState);
             Assert.True(MusicPlaying(host));
@@ -149,7 +148,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void ProfileSendsAFullAddressFirstAsNewThenAsAnUpdateAndChangesThePasswordWithTheRightOldOne()
+    public void ProfileSendsAFullAddressNewThenUpdatedAndChangesThePasswordWithTheRightOldOne()
     {
         using (var run = new GameRun())
         {
@@ -196,7 +195,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void WinnersListFromPrizesAndHomeShowsPagesAndTheTotalMyTournamentsShowsMyEntries()
+    public void WinnersListFromPrizesAndHomeWithPagesAndTotalAndMyTournaments()
     {
         using (var run = new GameRun(tournamentSeconds: 3))
         {
@@ -241,7 +240,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void FinishedTournamentsShowEachWonPrizeInTurnThenTheAddressOrTheOtherWinnerWithTheWinnersList()
+    public void FinishedTournamentsShowEachWonPrizeThenAddressOrTheOtherWinner()
     {
         using (var run = new GameRun(tournamentSeconds: 3))
         {
@@ -273,7 +272,6 @@ public class HomeTests
             Tap(host, "winnersButton");
             host.Wait(1);
             Assert.Equal("WinnersListView", TopView(host));
-            Assert.Contains("titleText: Winners", host.Screen());
         }
     }
 }

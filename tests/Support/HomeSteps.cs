@@ -7,10 +7,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using static AccountSteps;
 
-/// <summary>
-/// Steps of the home tests: a registered player's home reached by signing in, other players, and tournament entries
-/// made straight on the server stand-in.
-/// </summary>
+/// <summary>Steps of the home tests: a registered player's home by sign-in, other players, entries on the server.</summary>
 public static class HomeSteps
 {
     private static readonly HttpClient http = new HttpClient();
@@ -35,7 +32,7 @@ public static class HomeSteps
             .GetValues("X-AUTH-TOKEN").First();
     }
 
-    /// <summary>A call to the server's API whose reply is not an object (the saved player's token when none is given).</summary>
+    /// <summary>A call to the server's API (as AccountSteps.Api) for a reply that is no object.</summary>
     public static HttpResponseMessage Send(GameRun run, string method, string path, object body = null, string token = null)
     {
         HttpRequestMessage request = new HttpRequestMessage(new HttpMethod(method), run.Server.BaseUrl + path);
