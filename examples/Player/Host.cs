@@ -166,6 +166,11 @@ namespace DealOrNoDeal.Player
                         sb.Append("    ").Append(field).Append(" = ").Append(show(f.GetValue(c), 0)).Append('\n');
                     }
                 }
+                SkinnedMeshRenderer skin = c as SkinnedMeshRenderer;
+                for (int i = 0; skin != null && skin.sharedMesh != null && i < skin.sharedMesh.blendShapeCount; i++)
+                    sb.Append("    blend shape ").Append(skin.sharedMesh.GetBlendShapeName(i)).Append(" = ").Append(show(skin.GetBlendShapeWeight(i), 0)).Append('\n');
+                if (c is Renderer)
+                    foreach (Material m in ((Renderer)c).sharedMaterials) sb.Append("    material ").Append(m == null ? "null" : m.ToString()).Append('\n');
             }
             return sb.ToString();
         }

@@ -352,6 +352,9 @@ namespace UnityEngine
         }
 
         internal override Object cloneAsset() { return new Material(this) { name = name + "(Clone)" }; }
+
+        /// <summary>The name and each colour set on it (for the host's look).</summary>
+        public override string ToString() { return name + " " + string.Join(", ", colors.Select(p => p.Key + " " + p.Value)); }
     }
 
     public class Texture : Object

@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using DealOrNoDeal;
+using DealOrNoDeal.Player;
+using UnityEngine;
+using Xunit;
+using static StageSteps;
+using Shape = GirlModel.BlendShapeIndex;
+
+/// <summary>The stage jobs: the girl models' looks, the stage animations, the billboard and the camera moves.</summary>
+public class StageTests
+{
+    [Fact]
+    public void GirlModelsTakeTheSettingsInTurnAndTheirIdleClipMovesTheFace()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = run.Start();
+            GirlModelsManager manager = GirlModelsManager.Instance;
+            List<GirlModel> girls = manager.GirlModels;
+            List<GirlModelSettings> order = manager.GirlModelSettings;
+            Assert.Equal(new[] { "GirlAfro", "GirlBob", "GirlStraight", "GirlWavy" }, order.Select(s => s.name).OrderBy(n => n));
+            Assert.All(girls, g => Assert.Same(order[girls.IndexOf(g) % order.Count], g.ModelSettings));
+            GirlModel[] afro = girls.Where(g => g.ModelSettings.name == "GirlAfro").ToArray();
+            Assert.Contains(afro, g => Weight(g, Shape.Face_Happy) == 70 && Weight(g, Shape.Eyes_LargeRound_Happy) == 70);
+
+            foreach (GirlModel girl in girls)
+            {
+                GirlModelSettings s = girl.ModelSettings;
+                int body = int.Parse(girl.animator.runtimeAnimatorController.name.Substring(8));
+                int hair = int.Parse(girl.hairAnimator.runtimeAnimatorController.name.Substring(8));
+                Assert.Equal(girl.height == GirlModelSettings.Height.Tall, body >= 3);
+                Assert.Equal(body >= 3, hair >= 3);
+                int eyes = s.eyesShape == GirlModelSettings.EyesShape.Default ? -1 : (int)Shape.Eyes_Asian + (int)s.eyesShape - 1;
+                for (int e = (int)Shape.Eyes_Asian; e <= (int)Shape.Eyes_Almond; e++) Assert.Equal(e == eyes ? 60 : 0, Weight(girl, (Shape)e));
+                foreach (string lod in new[] { "Body0", "Body1" })
+                {
+                    Assert.Equal(s.skinColor, Part(girl, lod).material.GetColor("_SkinColor"));
+                    Assert.InRange(Weight(girl, Shape.Body_Athletic, lod), s == afro[0].ModelSettings ? 30 : 0, s.athletic);
+                }
+
+                SkinnedMeshRenderer[] shown = girl.GetComponentsInChildren<SkinnedMeshRenderer>().Where(r => r.name.StartsWith("Hair")).ToArray();
+                string type = shown[0].sharedMesh.name.Split('_')[1];
+                Assert.Equal(new[] { "Hair" + type + "0", "Hair" + type + "1" }, shown.Select(r => r.name));
+                Assert.Same(shown[0].sharedMesh, shown[1].sharedMesh);
+                Assert.Same(shown[0].sharedMaterial, shown[1].sharedMaterial);
+                Assert.Equal("Hair_" + type + "(Clone)", shown[0].sharedMaterial.name);
+                GirlModelSettings.HairSettings chosen = order.First(o => o.hair.mesh[0].name == shown[0].sharedMesh.name).hair;
+                Assert.NotSame(chosen.material[0], shown[0].sharedMaterial);
+                Assert.Equal(chosen.diffuseTint, shown[0].sharedMaterial.GetColor("_Color"));
+                Color eyebrows = chosen.eyebrowsColor == Color.white ? chosen.diffuseTint : chosen.eyebrowsColor;
+                Assert.Equal(eyebrows, Part(girl, "Body1").material.GetColor("_EyebrowsColor"));
+                if (!s.randomHair) Assert.Equal(s.hair.mesh[0].name, shown[0].sharedMesh.name);
+                if (s.name == "GirlBob") Assert.Contains(type, new[] { "Straight", "Wavy" });
+                if (s == afro[0].ModelSettings) Assert.Equal(new[] { 4, 4 }, new[] { body, hair });
+            }
+
+            var frames = Sample(host, 8.5f, () => girls.Select(g => new
+            {
+                g.ModelSettings.faceEmotion,
+                veryHappy = Weight(g, Shape.Face_VeryHappy),
+                emotion = g.ModelSettings.faceEmotion == GirlModelSettings.FaceEmotion.None ? 0 : Weight(g, (Shape)g.EmotionBlendShapeIdx),
+                blink = Weight(g, Shape.Eyes_Blink),
+                jaw = g.transform.Find("Jaw").localEulerAngles.z
+            }).ToArray());
+            for (int i = 0; i < girls.Count; i++)
+            {
+                var face = frames.Select(f => f[i]).ToList();
+                int top = face.FindIndex(f => f.veryHappy > 73f);
+                Assert.True(top >= 0, girls[i].name);
+                Assert.True(face.Skip(top).Min(f => f.veryHappy) < 33f, girls[i].name);
+                Assert.True(face.Max(f => f.jaw) > 6.5f && face.Max(f => f.jaw) <= 7.001f, girls[i].name);
+                Assert.InRange(face.Max(f => f.blink), 99f, 100f);
+                if (face[0].faceEmotion == GirlModelSettings.FaceEmotion.None)
+                {
+                    Assert.All(face, f => Assert.Equal(0f, Weight(girls[i], Shape.Face_Happy) + Weight(girls[i], Shape.Face_Disappointed)));
+                    continue;
+                }
+                int cleared = face.FindIndex(f => f.emotion < 5f);
+                Assert.True(cleared >= 0, girls[i].name);
+                if (!girls[i].ModelSettings.randomEmotionWeight) Assert.Contains(face.Skip(cleared), f => f.emotion > 65f);
+            }
+        }
+    }
+}
