@@ -82,4 +82,66 @@ public class StageTests
             }
         }
     }
+
+    [Fact]
+    public void StageRevealsTheModelsRowByRowAndColoursTheStairsThroughTwoGames()
+    {
+        Color choosing = new Color(1f, 0.85f, 0.2f, 0.6f), disappointed = new Color(0.9f, 0.1f, 0.1f, 0.6f);
+        using (var run = new GameRun())
+        {
+            Host host = run.Start();
+            Assert.Equal(0, ActiveModels(host));
+            Assert.True(WaitUntil(30, () => ActiveModels(host) > 0));
+            var frames = Sample(host, 2.6f, () => new
+            {
+                models = ActiveModels(host),
+                skeletons = Enumerable.Range(1, 26).Select(i => Sprite(host, "BlackSkeleton " + i).a).ToArray(),
+                stairs = Stairs(host).Select(c => c.a).ToArray()
+            });
+            Assert.Equal(new[] { 6, 13, 19, 26 }, new[] { 8, 26, 44, 62 }.Select(f => frames[f].models));
+            Assert.Equal(Enumerable.Range(0, 26).Select(i => i < 6 ? 0 : 1), frames[10].skeletons.Select(a => Mathf.RoundToInt(a)));
+            Assert.All(frames[80].skeletons, a => Assert.Equal(0f, a));
+            int[] lit = Enumerable.Range(0, 12).Select(i => frames.FindIndex(f => f.stairs[i] > 0.99f)).ToArray();
+            Assert.All(lit.Skip(1).Zip(lit, (b, a) => b - a), d => Assert.InRange(d, 8, 10));
+            Assert.All(frames, f => Assert.InRange(f.stairs.Count(a => a > 0.99f), 0, 3));
+            int rest = frames.FindIndex(lit[11], f => f.stairs.All(a => Mathf.Abs(a - 0.3f) < 0.001f));
+            Assert.Contains(frames.Skip(rest), f => f.stairs[0] > 0.99f);
+
+            host.Tap("Case 5");
+            host.Wait(12);
+            Briefcase[] cases = Enumerable.Range(1, 26).Select(i => host.Find("Case " + i, true).GetComponent<Briefcase>()).Where(c => c.CaseIndex != 5).ToArray();
+            host.Tap("Case " + cases.First(c => c.Cash < 100000).CaseIndex);
+            Assert.All(Stairs(host), c => Assert.Equal(choosing, c));
+            host.Wait(8);
+            Assert.All(Stairs(host), c => Assert.Equal(0.3f, c.a, 0.001f));
+            host.Tap("Case " + cases.First(c => c.Cash >= 100000).CaseIndex);
+            Assert.True(WaitUntil(8, () => Stairs(host).All(c => c == disappointed)));
+            host.Wait(8);
+            foreach (Briefcase c in cases.Where(c => c.gameObject.activeSelf && c.Cash < 100000).Take(4)) Open(host, c.CaseIndex);
+            host.Wait(10);
+            host.Tap("dealButton");
+            Assert.True(WaitUntil(30, () => host.Screen().Contains("You Win!")));
+            host.Wait(2);
+            Assert.All(Stairs(host), c => Assert.Equal(choosing, c));
+
+            Assert.True(WaitUntil(20, () => host.Find("maybeLaterButton") != null));
+            host.Tap("maybeLaterButton");
+            host.Wait(2);
+            Assert.Equal(0, ActiveModels(host));
+            Assert.True(host.Tap("playButton"));
+            Assert.Equal(6, ActiveModels(host));
+            Assert.Equal(1f, Sprite(host, "BlackSkeleton 7").a);
+            Assert.All(Stairs(host).Skip(1), c => Assert.Equal(new Color(1f, 1f, 1f, 0.3f), c));
+            host.Wait(3);
+            Briefcase million = cases.Concat(new[] { host.Find("Case 5", true).GetComponent<Briefcase>() }).First(c => c.Cash == 1000000);
+            host.Tap("Case " + million.CaseIndex);
+            host.Wait(12);
+            foreach (Briefcase c in cases.Where(c => c != million).Take(6)) Open(host, c.CaseIndex);
+            host.Wait(10);
+            host.Tap("dealButton");
+            Assert.True(WaitUntil(30, () => host.Screen().Contains("rewardTitleText")));
+            host.Wait(2);
+            Assert.All(Stairs(host), c => Assert.Equal(disappointed, c));
+        }
+    }
 }
