@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using DCCommons.Utils;
 using System.Linq;
 using DealOrNoDeal;
 using DealOrNoDeal.Player;
@@ -142,6 +144,68 @@ public class StageTests
             Assert.True(WaitUntil(30, () => host.Screen().Contains("rewardTitleText")));
             host.Wait(2);
             Assert.All(Stairs(host), c => Assert.Equal(disappointed, c));
+        }
+    }
+
+    [Fact]
+    public void BillboardTurnsWithTheCameraAsItFocusesOnACaseAndBack()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = run.Start();
+            Transform camera = host.Scene.Camera.transform, billboard = host.Find("HostBillboard").transform;
+            host.Wait(24);
+            Assert.True(host.Tap("Case 5"));
+            host.Wait(12);
+            Assert.True(host.Tap("Case 1"));
+            var turns = Sample(host, 7f, () => new { camera = camera.rotation, billboard = billboard.rotation });
+            Assert.Contains(turns, t => t.camera == Quaternion.identity);
+            Assert.Equal(Quaternion.Euler(7.5f, 0f, 0f), turns.Last().camera);
+            // Turned as the camera is, or was a frame before (the camera's tween may move after the billboard's Update).
+            Assert.True(turns.Skip(1).Zip(turns, (now, before) => now.billboard == now.camera || now.billboard == before.camera).All(same => same));
+        }
+    }
+
+    [Fact]
+    public void CameraClipsEndInTheirFinishedEventsAndTheMovesReachTheirPoints()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = AccountSteps.GuestHome(run);
+            CameraManager camera = host.Scene.Camera.GetComponent<CameraManager>();
+            Animator animator = host.Scene.Camera.GetComponent<Animator>();
+            // In the game's order: the back-to-stage, no-deal and deal clips release the Animator, which
+            // the game-hall and back-to-table clips take again.
+            var clips = new (Func<AsyncTask> play, float length, bool released)[]
+            {
+                (camera.PlayGameHallAnimation, 3f, false), (camera.PlayFocusOnStageAnimation, 2f, false),
+                (camera.PlayFocusOnInitialBriefaceAnimation, 2f, false), (camera.PlayBackToStageAnimation, 1.5f, true),
+                (camera.PlayBackToTableAnimation, 1.5f, false), (camera.PlayFocusOnButtonAnimation, 1.5f, false),
+                (camera.PlayNoDealAnimation, 1.5f, true), (camera.PlayBackToTableAnimation, 1.5f, false),
+                (camera.PlayKeepOrSwapAnimation, 2f, false), (camera.PlayDealAnimation, 2f, true)
+            };
+            foreach (var clip in clips)
+            {
+                AsyncTask task = clip.play();
+                host.Wait(clip.length - 0.1f);
+                Assert.False(task.IsDone, clip.play.Method.Name);
+                host.Wait(0.2f);
+                Assert.True(task.IsDone, clip.play.Method.Name);
+                Assert.Equal(clip.released, !animator.enabled);
+            }
+
+            AsyncTask focus = camera.FocusOnBriefcase(new Vector3(1f, 0f, 2f));
+            host.Wait(0.5f);
+            Assert.False(focus.IsDone);
+            host.Wait(0.2f);
+            Assert.True(focus.IsDone);
+            Assert.Equal(new Vector3(0.886f, 1.3f, 0.004f), camera.transform.position);
+            Assert.Equal(Quaternion.identity, camera.transform.rotation);
+            focus = camera.FocusOnStage();
+            host.Wait(0.3f);
+            Assert.True(focus.IsDone);
+            Assert.Equal(new Vector3(0f, 3f, -4.1f), camera.transform.position);
+            Assert.Equal(Quaternion.Euler(7.5f, 0f, 0f), camera.transform.rotation);
         }
     }
 }
