@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Linq;
+using DealOrNoDeal;
+using DealOrNoDeal.Player;
+using Xunit;
+using static AccountSteps;
+using static GameSteps;
+
+/// <summary>The game jobs: a whole game, deal, counteroffer, million throw-back, the ad after round 4, the tutorial
+/// and the endings.</summary>
+public class GameTests
+{
+    private static readonly int[] opensPerRound = { 6, 5, 4, 3, 2, 1, 1, 1, 1 };
+
+    [Fact]
+    public void AWholeGameWithoutADealEndsInKeepOrSwap()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = GuestGame(run, 7);
+            Assert.Contains("hostText: First, pick a briefcase", host.Screen());
+            Tap(host, "hostText");
+            Assert.Contains("hostText: First, pick a briefcase", host.Screen());
+            UntilState(host, GameState.InitialChoice);
+            host.Wait(1);
+            Tap(host, "hostText");
+            Assert.DoesNotContain("hostText", host.Screen());
+
+            PlayNineRoundsWithoutADeal(host);
+            UntilState(host, GameState.KeepOrSwapBriefcases);
+            Assert.Contains("[keepButton]", host.Screen());
+            Tap(host, "LastBriefcase");
+            Until(host, () => host.Find("maybeLaterButton") != null);
+            Assert.Contains("rewardTitleText: You Win!", host.Screen());
+            Assert.Contains("rewardText: $1,000,000", host.Screen());
+            Assert.True(host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().IsCaseOpened);
+            Assert.True(host.Find("LastBriefcase").GetComponent<Briefcase>().IsCaseOpened);
+
+            Tap(host, "maybeLaterButton", "playButton");
+            PlayNineRoundsWithoutADeal(host);
+            UntilState(host, GameState.KeepOrSwapBriefcases);
+            Tap(host, "keepButton");
+            Until(host, () => host.Find("rewardText") != null);
+            Assert.Contains("rewardTitleText: Better luck next time!", host.Screen());
+            Assert.Contains("rewardText: $1,000,000", host.Screen());
+            Until(host, () => host.Find("playButton") != null);
+            Assert.Equal("HomeView", TopView(host));
+            Assert.Equal(1, Resolve<DealOrNoDeal.PlayerInfo>().WinCount);
+        }
+    }
+
+    /// <summary>Picks a case without the million and opens all others but the million's, checking the board, the
+    /// table and each offer, and says no deal.</summary>
+    private static void PlayNineRoundsWithoutADeal(Host host)
+    {
+        int million = Holding(host, 1000000);
+        int mine = million == 1 ? 2 : 1;
+        Pick(host, mine);
+        Queue<int> toOpen = new Queue<int>(Enumerable.Range(1, 26).Where(n => n != mine && n != million));
+        foreach (int count in opensPerRound)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                int number = toOpen.Dequeue();
+                Open(host, number);
+                Assert.True(Marked(host, Case(host, number).Cash));
+                Assert.False(Case(host, number).gameObject.activeSelf);
+            }
+            Assert.Equal(new Banker().GetOffer(Cases(host)), Offer(host));
+            Tap(host, "noDealButton");
+        }
+    }
+}

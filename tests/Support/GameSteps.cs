@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using DealOrNoDeal;
+using DealOrNoDeal.Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static AccountSteps;
+
+/// <summary>
+/// Steps of the game tests: a guest's first (tutorial) game and the next one from the guest home, waits on the
+/// game manager's state, the cases on the table, the banker's offer and the money board.
+/// </summary>
+public static class GameSteps
+{
+    /// <summary>The first start plays the tutorial game, taken by a deal in round 1; maybe later opens the guest home
+    /// and play starts a game outside the tutorial, with the host's first line.</summary>
+    public static Host GuestGame(GameRun run, int seed = 1)
+    {
+        Host host = run.Start(seed);
+        Pick(host, 1);
+        Open(host, 2, 3, 4, 5, 6, 7);
+        Offer(host);
+        Tap(host, "dealButton");
+        Until(host, () => host.Find("maybeLaterButton") != null);
+        Tap(host, "maybeLaterButton", "playButton");
+        Until(host, () => host.Find("hostText") != null);
+        return host;
+    }
+
+    public static GameState State(Host host)
+    {
+        return (GameState)typeof(GameManager).GetField("currentGameState", BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(host.Scene.GameManager);
+    }
+
+    /// <summary>Runs the game in steps of 0.1 s until done holds (a minute at most).</summary>
+    public static void Until(Host host, Func<bool> done, float seconds = 60f)
+    {
+        for (float t = 0f; !done(); t += 0.1f)
+        {
+            Assert.True(t < seconds, "timed out");
+            host.Wait(0.1f);
+        }
+    }
+
+    public static void UntilState(Host host, GameState state)
+    {
+        Until(host, () => State(host) == state);
+    }
+
+    public static Briefcase Case(Host host, int number)
+    {
+        return host.Find("Case " + number, true).GetComponent<Briefcase>();
+    }
+
+    public static List<Briefcase> Cases(Host host)
+    {
+        return Enumerable.Range(1, 26).Select(n => Case(host, n)).ToList();
+    }
+
+    /// <summary>The number of the case holding the amount.</summary>
+    public static int Holding(Host host, int cash)
+    {
+        return Cases(host).First(c => c.Cash == cash).CaseIndex;
+    }
+
+    public static void Pick(Host host, int number)
+    {
+        UntilState(host, GameState.InitialChoice);
+        Tap(host, "Case " + number);
+    }
+
+    /// <summary>Opens the cases in turn, each once the game waits for the next.</summary>
+    public static void Open(Host host, params int[] numbers)
+    {
+        foreach (int number in numbers)
+        {
+            UntilState(host, GameState.OpenCases);
+            Tap(host, "Case " + number);
+            Until(host, () => State(host) != GameState.Idle);
+        }
+    }
+
+    /// <summary>Waits for the banker's offer on the game view and reads it.</summary>
+    public static int Offer(Host host)
+    {
+        Until(host, () => State(host) == GameState.BankerOffer && host.Find("dealButton") != null);
+        return Amount(host.Screen(), "bankerOfferText");
+    }
+
+    public static int Amount(string screen, string text)
+    {
+        return int.Parse(Regex.Match(screen, text + @": \$([\d,]+)").Groups[1].Value.Replace(",", ""));
+    }
+
+    /// <summary>Whether the amount's cell on the money board is marked opened (dimmed).</summary>
+    public static bool Marked(Host host, int cash)
+    {
+        Text cell = host.Find("GameView(Clone)").GetComponentsInChildren<Text>(true).First(t => t.text == "$" + cash.ToString("N0"));
+        return cell.color.a < 1f;
+    }
+}
