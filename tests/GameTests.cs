@@ -49,6 +49,48 @@ public class GameTests
         }
     }
 
+    [Fact]
+    public void ADealByTheViewsOrThe3DButtonWinsWhenTheOfferIsAboveThePlayersCaseAndShuttingTheLidIsNoDeal()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = GuestGame(run, 3);
+            int offer = FirstRoundOffer(host, Holding(host, 1));
+            Tap(host, "dealButton");
+            Until(host, () => host.Find("rewardText") != null);
+            Assert.Contains("rewardTitleText: You Win!", host.Screen());
+            Assert.Equal(offer, Amount(host.Screen(), "rewardText"));
+            Assert.True(host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().IsCaseOpened);
+
+            Until(host, () => host.Find("maybeLaterButton") != null);
+            Tap(host, "maybeLaterButton", "playButton");
+            FirstRoundOffer(host, Holding(host, 1000000));
+            Tap(host, "DealButton");
+            Until(host, () => host.Find("rewardText") != null);
+            Assert.Contains("rewardTitleText: Better luck next time!", host.Screen());
+            Assert.Contains("rewardText: $0", host.Screen());
+
+            Until(host, () => host.Find("playButton") != null);
+            Tap(host, "playButton");
+            FirstRoundOffer(host, Holding(host, 5));
+            Assert.True(host.Swipe("DealButtonLid", 300));
+            host.Wait(2);
+            Assert.Equal(GameState.BankerOffer, State(host));
+            Assert.True(host.Swipe("DealButtonLid", -1500));
+            UntilState(host, GameState.OpenCases);
+            Assert.Contains("hostText: Time for the next round", host.Screen());
+            Assert.False(host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().IsCaseOpened);
+        }
+    }
+
+    /// <summary>Picks the case and opens the first six others; the offer.</summary>
+    private static int FirstRoundOffer(Host host, int mine)
+    {
+        Pick(host, mine);
+        Open(host, Enumerable.Range(1, 26).Where(n => n != mine && Case(host, n).Cash != 1000000).Take(6).ToArray());
+        return Offer(host);
+    }
+
     /// <summary>Picks a case without the million and opens all others but the million's, checking the board, the
     /// table and each offer, and says no deal.</summary>
     private static void PlayNineRoundsWithoutADeal(Host host)
