@@ -83,6 +83,42 @@ public class GameTests
         }
     }
 
+    [Fact]
+    public void ACounterofferOncePerGameIsADealAtItsAmountWhenAcceptedAndNoDealWhenRefused()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = GuestGame(run, 5);
+            int offer = FirstRoundOffer(host, Holding(host, 1));
+            Tap(host, "counterofferButton");
+            host.Type("counterofferInputField", ((int)(offer * 1.14)).ToString());
+            Tap(host, "submitCounterofferButton");
+            Assert.Contains("hostText: The banker accepted your counteroffer!", host.Screen());
+            Until(host, () => host.Find("rewardText") != null);
+            Assert.Contains("rewardTitleText: You Win!", host.Screen());
+            Assert.Equal((int)(offer * 1.14), Amount(host.Screen(), "rewardText"));
+
+            Until(host, () => host.Find("maybeLaterButton") != null);
+            Tap(host, "maybeLaterButton", "playButton");
+            offer = FirstRoundOffer(host, 1);
+            Tap(host, "counterofferButton");
+            Assert.DoesNotContain("[dealButton]", host.Screen());
+            foreach (string notWhole in new[] { "", "12.5", "-5", "1,000" })
+            {
+                host.Type("counterofferInputField", notWhole);
+                Tap(host, "submitCounterofferButton");
+                Assert.Contains("[submitCounterofferButton]", host.Screen());
+            }
+            host.Type("counterofferInputField", ((int)(offer * 1.19) + 1).ToString());
+            Tap(host, "submitCounterofferButton");
+            Assert.Contains("hostText: The banker declined your counteroffer.", host.Screen());
+            UntilState(host, GameState.OpenCases);
+            Open(host, Enumerable.Range(1, 26).Where(n => n != 1 && !Case(host, n).IsCaseOpened && Case(host, n).Cash != 1000000).Take(5).ToArray());
+            Offer(host);
+            Assert.DoesNotContain("counterofferButton", host.Screen());
+        }
+    }
+
     /// <summary>Picks the case and opens the first six others; the offer.</summary>
     private static int FirstRoundOffer(Host host, int mine)
     {
