@@ -119,6 +119,57 @@ public class GameTests
         }
     }
 
+    [Fact]
+    public void TheMillionIsThrownBackOncePerGameAfterTheVideoOrStaysOutWithNoThanks()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = GuestGame(run, 9);
+            int million = Holding(host, 1000000);
+            int mine = million == 1 ? 2 : 1;
+            Pick(host, mine);
+            UntilState(host, GameState.OpenCases);
+            int ads = IronSource.Agent.ShownCount;
+            Tap(host, "Case " + million);
+            Until(host, () => host.Find("watchNowButton") != null);
+            Assert.True(Marked(host, 1000000));
+            Tap(host, "watchNowButton");
+            UntilState(host, GameState.OpenCases);
+            Assert.Equal(ads + 1, IronSource.Agent.ShownCount);
+            Assert.False(Marked(host, 1000000));
+            Assert.Contains("casesToOpenText: 6", host.Screen());
+            Assert.True(Case(host, million).gameObject.activeSelf);
+            Assert.False(Case(host, million).IsCaseOpened);
+            int moved = Holding(host, 1000000);
+            Assert.NotEqual(million, moved);
+            Assert.NotEqual(mine, moved);
+
+            Tap(host, "Case " + moved);
+            Until(host, () => State(host) == GameState.OpenCases || host.Find("watchNowButton") != null);
+            Assert.Null(host.Find("watchNowButton"));
+            Assert.Contains("casesToOpenText: 5", host.Screen());
+            Assert.True(Marked(host, 1000000));
+
+            Open(host, Enumerable.Range(1, 26).Where(n => n != mine && !Case(host, n).IsCaseOpened).Take(5).ToArray());
+            Offer(host);
+            Tap(host, "dealButton");
+            Until(host, () => host.Find("maybeLaterButton") != null || host.Find("playButton") != null);
+            if (host.Find("maybeLaterButton") != null) Tap(host, "maybeLaterButton");
+            Tap(host, "playButton");
+            million = Holding(host, 1000000);
+            Pick(host, mine = million == 1 ? 2 : 1);
+            UntilState(host, GameState.OpenCases);
+            Tap(host, "Case " + million);
+            Until(host, () => host.Find("noThanksButton") != null);
+            Tap(host, "noThanksButton");
+            UntilState(host, GameState.OpenCases);
+            Assert.Contains("casesToOpenText: 5", host.Screen());
+            Assert.True(Marked(host, 1000000));
+            Assert.True(Case(host, million).IsCaseOpened);
+            Assert.DoesNotContain("ThrowBackPopup", host.Screen());
+        }
+    }
+
     /// <summary>Picks the case and opens the first six others; the offer.</summary>
     private static int FirstRoundOffer(Host host, int mine)
     {
