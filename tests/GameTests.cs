@@ -170,6 +170,65 @@ public class GameTests
         }
     }
 
+    [Fact]
+    public void AnAdFollowsRoundFourOnlyOutsideTheTutorialForAPlayerNotSubscribed()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = run.Start(11);
+            Pick(host, 1);
+            NoDealRounds(host, 1, 1, 3);
+            int ads = IronSource.Agent.ShownCount;
+            NoDealRounds(host, 1, 4, 4);
+            Assert.Equal(ads, IronSource.Agent.ShownCount);
+            DealInRound(host, 1, 5);
+
+            int mine = Holding(host, 1000000) == 1 ? 2 : 1;
+            Pick(host, mine);
+            NoDealRounds(host, mine, 1, 3);
+            ads = IronSource.Agent.ShownCount;
+            NoDealRounds(host, mine, 4, 4);
+            Assert.Equal(ads + 1, IronSource.Agent.ShownCount);
+            NoDealRounds(host, mine, 5, 5);
+            Assert.Equal(ads + 1, IronSource.Agent.ShownCount);
+
+            Api(run, "PUT", "players/subscription/date", new { subscriptionExpireDate = System.DateTime.UtcNow.AddDays(30) });
+            ads = IronSource.Agent.ShownCount;
+            DealInRound(host, mine, 6);
+            Assert.Equal(ads, IronSource.Agent.ShownCount);
+            mine = Holding(host, 1000000) == 1 ? 2 : 1;
+            Pick(host, mine);
+            NoDealRounds(host, mine, 1, 4);
+            Assert.Equal(ads, IronSource.Agent.ShownCount);
+        }
+    }
+
+    /// <summary>No deal in each of the rounds, opening the next cases on the table but the million's.</summary>
+    private static void NoDealRounds(Host host, int mine, int from, int to)
+    {
+        for (int round = from; round <= to; round++)
+        {
+            Open(host, Enumerable.Range(1, 26).Where(n => n != mine && !Case(host, n).IsCaseOpened && Case(host, n).Cash != 1000000)
+                .Take(opensPerRound[round - 1]).ToArray());
+            Offer(host);
+            Tap(host, "noDealButton");
+            UntilState(host, GameState.OpenCases);
+        }
+    }
+
+    /// <summary>A deal in the round, the end of the game and, from the guest home, play.</summary>
+    private static void DealInRound(Host host, int mine, int round)
+    {
+        Open(host, Enumerable.Range(1, 26).Where(n => n != mine && !Case(host, n).IsCaseOpened && Case(host, n).Cash != 1000000)
+            .Take(opensPerRound[round - 1]).ToArray());
+        Offer(host);
+        Tap(host, "dealButton");
+        Until(host, () => host.Find("maybeLaterButton") != null || host.Find("playButton") != null);
+        if (host.Find("maybeLaterButton") != null) Tap(host, "maybeLaterButton");
+        Until(host, () => host.Find("playButton") != null);
+        Tap(host, "playButton");
+    }
+
     /// <summary>Picks the case and opens the first six others; the offer.</summary>
     private static int FirstRoundOffer(Host host, int mine)
     {
