@@ -10,8 +10,6 @@ using static GameSteps;
 /// and the endings.</summary>
 public class GameTests
 {
-    private static readonly int[] opensPerRound = { 6, 5, 4, 3, 2, 1, 1, 1, 1 };
-
     [Fact]
     public void AWholeGameWithoutADealEndsInKeepOrSwap()
     {
@@ -26,8 +24,9 @@ public class GameTests
             Tap(host, "hostText");
             Assert.DoesNotContain("hostText", host.Screen());
 
-            PlayNineRoundsWithoutADeal(host);
-            UntilState(host, GameState.KeepOrSwapBriefcases);
+            int mine = Holding(host, 1000000) == 1 ? 2 : 1;
+            Pick(host, mine);
+            NoDealRounds(host, mine, 1, 9);
             Assert.Contains("[keepButton]", host.Screen());
             Tap(host, "LastBriefcase");
             Until(host, () => host.Find("maybeLaterButton") != null);
@@ -36,9 +35,9 @@ public class GameTests
             Assert.True(host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().IsCaseOpened);
             Assert.True(host.Find("LastBriefcase").GetComponent<Briefcase>().IsCaseOpened);
 
-            Tap(host, "maybeLaterButton", "playButton");
-            PlayNineRoundsWithoutADeal(host);
-            UntilState(host, GameState.KeepOrSwapBriefcases);
+            PlayAgain(host);
+            Pick(host, mine = Holding(host, 1000000) == 1 ? 2 : 1);
+            NoDealRounds(host, mine, 1, 9);
             Tap(host, "keepButton");
             Until(host, () => host.Find("rewardText") != null);
             Assert.Contains("rewardTitleText: Better luck next time!", host.Screen());
@@ -62,16 +61,14 @@ public class GameTests
             Assert.Equal(offer, Amount(host.Screen(), "rewardText"));
             Assert.True(host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().IsCaseOpened);
 
-            Until(host, () => host.Find("maybeLaterButton") != null);
-            Tap(host, "maybeLaterButton", "playButton");
+            PlayAgain(host);
             FirstRoundOffer(host, Holding(host, 1000000));
             Tap(host, "DealButton");
             Until(host, () => host.Find("rewardText") != null);
             Assert.Contains("rewardTitleText: Better luck next time!", host.Screen());
             Assert.Contains("rewardText: $0", host.Screen());
 
-            Until(host, () => host.Find("playButton") != null);
-            Tap(host, "playButton");
+            PlayAgain(host);
             FirstRoundOffer(host, Holding(host, 5));
             Assert.True(host.Swipe("DealButtonLid", 300));
             host.Wait(2);
@@ -98,8 +95,7 @@ public class GameTests
             Assert.Contains("rewardTitleText: You Win!", host.Screen());
             Assert.Equal((int)(offer * 1.14), Amount(host.Screen(), "rewardText"));
 
-            Until(host, () => host.Find("maybeLaterButton") != null);
-            Tap(host, "maybeLaterButton", "playButton");
+            PlayAgain(host);
             offer = FirstRoundOffer(host, 1);
             Tap(host, "counterofferButton");
             Assert.DoesNotContain("[dealButton]", host.Screen());
@@ -113,7 +109,7 @@ public class GameTests
             Tap(host, "submitCounterofferButton");
             Assert.Contains("hostText: The banker declined your counteroffer.", host.Screen());
             UntilState(host, GameState.OpenCases);
-            Open(host, Enumerable.Range(1, 26).Where(n => n != 1 && !Case(host, n).IsCaseOpened && Case(host, n).Cash != 1000000).Take(5).ToArray());
+            Open(host, Next(host, 1, 5));
             Offer(host);
             Assert.DoesNotContain("counterofferButton", host.Screen());
         }
@@ -150,12 +146,7 @@ public class GameTests
             Assert.Contains("casesToOpenText: 5", host.Screen());
             Assert.True(Marked(host, 1000000));
 
-            Open(host, Enumerable.Range(1, 26).Where(n => n != mine && !Case(host, n).IsCaseOpened).Take(5).ToArray());
-            Offer(host);
-            Tap(host, "dealButton");
-            Until(host, () => host.Find("maybeLaterButton") != null || host.Find("playButton") != null);
-            if (host.Find("maybeLaterButton") != null) Tap(host, "maybeLaterButton");
-            Tap(host, "playButton");
+            DealAndPlayAgain(host, mine, 5);
             million = Holding(host, 1000000);
             Pick(host, mine = million == 1 ? 2 : 1);
             UntilState(host, GameState.OpenCases);
@@ -181,7 +172,7 @@ public class GameTests
             int ads = IronSource.Agent.ShownCount;
             NoDealRounds(host, 1, 4, 4);
             Assert.Equal(ads, IronSource.Agent.ShownCount);
-            DealInRound(host, 1, 5);
+            DealAndPlayAgain(host, 1, 2);
 
             int mine = Holding(host, 1000000) == 1 ? 2 : 1;
             Pick(host, mine);
@@ -194,7 +185,7 @@ public class GameTests
 
             Api(run, "PUT", "players/subscription/date", new { subscriptionExpireDate = System.DateTime.UtcNow.AddDays(30) });
             ads = IronSource.Agent.ShownCount;
-            DealInRound(host, mine, 6);
+            DealAndPlayAgain(host, mine, 1);
             Assert.Equal(ads, IronSource.Agent.ShownCount);
             mine = Holding(host, 1000000) == 1 ? 2 : 1;
             Pick(host, mine);
@@ -203,59 +194,12 @@ public class GameTests
         }
     }
 
-    /// <summary>No deal in each of the rounds, opening the next cases on the table but the million's.</summary>
-    private static void NoDealRounds(Host host, int mine, int from, int to)
-    {
-        for (int round = from; round <= to; round++)
-        {
-            Open(host, Enumerable.Range(1, 26).Where(n => n != mine && !Case(host, n).IsCaseOpened && Case(host, n).Cash != 1000000)
-                .Take(opensPerRound[round - 1]).ToArray());
-            Offer(host);
-            Tap(host, "noDealButton");
-            UntilState(host, GameState.OpenCases);
-        }
-    }
-
-    /// <summary>A deal in the round, the end of the game and, from the guest home, play.</summary>
-    private static void DealInRound(Host host, int mine, int round)
-    {
-        Open(host, Enumerable.Range(1, 26).Where(n => n != mine && !Case(host, n).IsCaseOpened && Case(host, n).Cash != 1000000)
-            .Take(opensPerRound[round - 1]).ToArray());
-        Offer(host);
-        Tap(host, "dealButton");
-        Until(host, () => host.Find("maybeLaterButton") != null || host.Find("playButton") != null);
-        if (host.Find("maybeLaterButton") != null) Tap(host, "maybeLaterButton");
-        Until(host, () => host.Find("playButton") != null);
-        Tap(host, "playButton");
-    }
-
     /// <summary>Picks the case and opens the first six others; the offer.</summary>
     private static int FirstRoundOffer(Host host, int mine)
     {
         Pick(host, mine);
-        Open(host, Enumerable.Range(1, 26).Where(n => n != mine && Case(host, n).Cash != 1000000).Take(6).ToArray());
+        Open(host, Next(host, mine, 6));
         return Offer(host);
     }
 
-    /// <summary>Picks a case without the million and opens all others but the million's, checking the board, the
-    /// table and each offer, and says no deal.</summary>
-    private static void PlayNineRoundsWithoutADeal(Host host)
-    {
-        int million = Holding(host, 1000000);
-        int mine = million == 1 ? 2 : 1;
-        Pick(host, mine);
-        Queue<int> toOpen = new Queue<int>(Enumerable.Range(1, 26).Where(n => n != mine && n != million));
-        foreach (int count in opensPerRound)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                int number = toOpen.Dequeue();
-                Open(host, number);
-                Assert.True(Marked(host, Case(host, number).Cash));
-                Assert.False(Case(host, number).gameObject.activeSelf);
-            }
-            Assert.Equal(new Banker().GetOffer(Cases(host)), Offer(host));
-            Tap(host, "noDealButton");
-        }
-    }
 }

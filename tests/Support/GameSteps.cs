@@ -16,17 +16,15 @@ using static AccountSteps;
 /// </summary>
 public static class GameSteps
 {
+    public static readonly int[] OpensPerRound = { 6, 5, 4, 3, 2, 1, 1, 1, 1 };
+
     /// <summary>The first start plays the tutorial game, taken by a deal in round 1; maybe later opens the guest home
     /// and play starts a game outside the tutorial, with the host's first line.</summary>
     public static Host GuestGame(GameRun run, int seed = 1)
     {
         Host host = run.Start(seed);
         Pick(host, 1);
-        Open(host, 2, 3, 4, 5, 6, 7);
-        Offer(host);
-        Tap(host, "dealButton");
-        Until(host, () => host.Find("maybeLaterButton") != null);
-        Tap(host, "maybeLaterButton", "playButton");
+        DealAndPlayAgain(host, 1, 6);
         Until(host, () => host.Find("hostText") != null);
         return host;
     }
@@ -83,6 +81,47 @@ public static class GameSteps
             Tap(host, "Case " + number);
             Until(host, () => State(host) != GameState.Idle);
         }
+    }
+
+    /// <summary>The unopened cases on the table but the player's and the million's, the first count of them.</summary>
+    public static int[] Next(Host host, int mine, int count)
+    {
+        return Enumerable.Range(1, 26).Where(n => n != mine && !Case(host, n).IsCaseOpened && Case(host, n).Cash != 1000000)
+            .Take(count).ToArray();
+    }
+
+    /// <summary>Rounds from..to without a deal: each opened amount marked on the board and its case off the table, each
+    /// offer Banker.GetOffer of the cases.</summary>
+    public static void NoDealRounds(Host host, int mine, int from, int to)
+    {
+        for (int round = from; round <= to; round++)
+        {
+            foreach (int number in Next(host, mine, OpensPerRound[round - 1]))
+            {
+                Open(host, number);
+                Assert.True(Marked(host, Case(host, number).Cash));
+                Assert.False(Case(host, number).gameObject.activeSelf);
+            }
+            Assert.Equal(new Banker().GetOffer(Cases(host)), Offer(host));
+            Tap(host, "noDealButton");
+            Until(host, () => State(host) == GameState.OpenCases || State(host) == GameState.KeepOrSwapBriefcases);
+        }
+    }
+
+    /// <summary>Opens the round's last cases, a deal, then (maybe later and) play from the guest home.</summary>
+    public static void DealAndPlayAgain(Host host, int mine, int cases)
+    {
+        Open(host, Next(host, mine, cases));
+        Offer(host);
+        Tap(host, "dealButton");
+        PlayAgain(host);
+    }
+
+    public static void PlayAgain(Host host)
+    {
+        Until(host, () => host.Find("maybeLaterButton") != null || host.Find("playButton") != null);
+        if (host.Find("maybeLaterButton") != null) Tap(host, "maybeLaterButton");
+        Tap(host, "playButton");
     }
 
     /// <summary>Waits for the banker's offer on the game view and reads it.</summary>
