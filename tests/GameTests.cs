@@ -194,6 +194,35 @@ public class GameTests
         }
     }
 
+    [Fact]
+    public void TheTutorialGameHasTheThreeLinesAndMovesTheMillionToThePlayer()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = run.Start(13);
+            Until(host, () => host.Screen().Contains("hostText: Welcome to the game"));
+            Tap(host, "hostText");
+            Assert.Contains("hostText: Welcome to the game", host.Screen());
+            host.Wait(3);
+            Tap(host, "hostText");
+            Assert.Contains("hostText: Hidden inside each of 26", host.Screen());
+            Until(host, () => host.Screen().Contains("hostText: Pick one case to keep."));
+            Until(host, () => host.Screen().Contains("hostText: You can also accept an offer"));
+
+            int million = Holding(host, 1000000);
+            int mine = million == 1 ? 2 : 1;
+            int cash = Case(host, mine).Cash;
+            Pick(host, mine);
+            Assert.Equal(1000000, host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().Cash);
+            Assert.Equal(cash, Case(host, million).Cash);
+            NoDealRounds(host, mine, 1, 9);
+            Tap(host, "swapButton");
+            Until(host, () => host.Find("rewardText") != null);
+            Assert.Contains("rewardTitleText: You Win!", host.Screen());
+            Assert.Contains("rewardText: $1,000,000", host.Screen());
+        }
+    }
+
     /// <summary>Picks the case and opens the first six others; the offer.</summary>
     private static int FirstRoundOffer(Host host, int mine)
     {
