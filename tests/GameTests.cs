@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using Assets.SimpleAndroidNotifications;
+using DCCommons;
 using DealOrNoDeal;
 using DealOrNoDeal.Player;
 using Xunit;
@@ -221,6 +223,57 @@ public class GameTests
             Assert.Contains("rewardTitleText: You Win!", host.Screen());
             Assert.Contains("rewardText: $1,000,000", host.Screen());
         }
+    }
+
+    [Fact]
+    public void ARegisteredPlayersWinIsSubmittedAndTheWinPopupBoostsClaimsSharesAndReturnsHome()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = GuestHome(run);
+            Register(host, "ann@example.com", "pw", "Ann");
+            int notifications = NotificationManager.Pending.Count;
+            Tap(host, "playButton", "prizeButton");
+            int offer = FirstRoundOffer(host, Holding(host, 1));
+            Tap(host, "dealButton");
+            Until(host, () => host.Find("boostButton") != null);
+            Assert.Contains("totalEntriesText: " + offer.ToString("N0"), host.Screen());
+            Assert.Contains("prizeNameText: $1,000 Cash", host.Screen());
+            Assert.Contains("prizeEntriesText: None Yet! Entries", host.Screen());
+            Assert.Contains("prizeFinishText: Winner Picked " + System.DateTime.Now.AddDays(1).ToString("MM/dd/yy"), host.Screen());
+            Assert.Equal(offer, Entries(run));
+            Assert.Equal(notifications + 1, NotificationManager.Pending.Count);
+            Assert.Contains("$1,000 Cash", NotificationManager.Pending.Last().Message);
+
+            int ads = IronSource.Agent.ShownCount;
+            Tap(host, "boostButton");
+            Until(host, () => host.Screen().Contains("prizeEntriesText: " + (2 * offer).ToString("N0") + " Entries"));
+            Assert.Equal(ads + 1, IronSource.Agent.ShownCount);
+            Assert.Equal(2 * offer, Entries(run));
+            int shared = NativeShare.Shared.Count;
+            Tap(host, "fbShareButton", "twitterShareButton");
+            Assert.Equal(shared + 2, NativeShare.Shared.Count);
+            Tap(host, "continueButton");
+            Until(host, () => host.Find("playButton") != null);
+            Assert.Equal("HomeView", TopView(host));
+            Assert.Equal(1, Resolve<PlayerInfo>().WinCount);
+            Assert.False(Resolve<PlayerInfo>().IsTutorialEnabled);
+
+            Tap(host, "playButton", "prizeButton");
+            int second = FirstRoundOffer(host, Holding(host, 1));
+            Tap(host, "dealButton");
+            Until(host, () => host.Find("claimButton") != null);
+            Assert.Contains("prizeEntriesText: " + (2 * offer).ToString("N0") + " Entries", host.Screen());
+            Tap(host, "claimButton");
+            Until(host, () => host.Screen().Contains("prizeEntriesText: " + (2 * offer + second).ToString("N0") + " Entries"));
+            Assert.Equal(2 * offer + second, Entries(run));
+            Assert.Equal(notifications + 1, NotificationManager.Pending.Count);
+        }
+    }
+
+    private static int Entries(GameRun run)
+    {
+        return (int)Api(run, "GET", "player/tournaments/started")["items"][0]["entry"];
     }
 
     /// <summary>Picks the case and opens the first six others; the offer.</summary>
