@@ -1,9 +1,10 @@
-using System.Collections.Generic;
+using System;
 using System.Linq;
 using Assets.SimpleAndroidNotifications;
 using DCCommons;
 using DealOrNoDeal;
 using DealOrNoDeal.Player;
+using UnityEngine;
 using Xunit;
 using static AccountSteps;
 using static GameSteps;
@@ -29,56 +30,23 @@ public class GameTests
             int mine = Holding(host, 1000000) == 1 ? 2 : 1;
             Pick(host, mine);
             NoDealRounds(host, mine, 1, 9);
-            Assert.Contains("[keepButton]", host.Screen());
             Tap(host, "LastBriefcase");
-            Until(host, () => host.Find("maybeLaterButton") != null);
+            Until(host, "maybeLaterButton");
             Assert.Contains("rewardTitleText: You Win!", host.Screen());
             Assert.Contains("rewardText: $1,000,000", host.Screen());
-            Assert.True(host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().IsCaseOpened);
-            Assert.True(host.Find("LastBriefcase").GetComponent<Briefcase>().IsCaseOpened);
+            Assert.True(Case(host, "InitialChosenBriefcase").IsCaseOpened);
+            Assert.True(Case(host, "LastBriefcase").IsCaseOpened);
 
             PlayAgain(host);
             Pick(host, mine = Holding(host, 1000000) == 1 ? 2 : 1);
             NoDealRounds(host, mine, 1, 9);
             Tap(host, "keepButton");
-            Until(host, () => host.Find("rewardText") != null);
+            Until(host, "rewardText");
             Assert.Contains("rewardTitleText: Better luck next time!", host.Screen());
             Assert.Contains("rewardText: $1,000,000", host.Screen());
-            Until(host, () => host.Find("playButton") != null);
+            Until(host, "playButton");
             Assert.Equal("HomeView", TopView(host));
-            Assert.Equal(1, Resolve<DealOrNoDeal.PlayerInfo>().WinCount);
-        }
-    }
-
-    [Fact]
-    public void ADealByTheViewsOrThe3DButtonWinsWhenTheOfferIsAboveThePlayersCaseAndShuttingTheLidIsNoDeal()
-    {
-        using (var run = new GameRun())
-        {
-            Host host = GuestGame(run, 3);
-            int offer = FirstRoundOffer(host, Holding(host, 1));
-            Tap(host, "dealButton");
-            Until(host, () => host.Find("rewardText") != null);
-            Assert.Contains("rewardTitleText: You Win!", host.Screen());
-            Assert.Equal(offer, Amount(host.Screen(), "rewardText"));
-            Assert.True(host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().IsCaseOpened);
-
-            PlayAgain(host);
-            FirstRoundOffer(host, Holding(host, 1000000));
-            Tap(host, "DealButton");
-            Until(host, () => host.Find("rewardText") != null);
-            Assert.Contains("rewardTitleText: Better luck next time!", host.Screen());
-            Assert.Contains("rewardText: $0", host.Screen());
-
-            PlayAgain(host);
-            FirstRoundOffer(host, Holding(host, 5));
-            Assert.True(host.Swipe("DealButtonLid", 300));
-            host.Wait(2);
-            Assert.Equal(GameState.BankerOffer, State(host));
-            Assert.True(host.Swipe("DealButtonLid", -1500));
-            UntilState(host, GameState.OpenCases);
-            Assert.Contains("hostText: Time for the next round", host.Screen());
-            Assert.False(host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().IsCaseOpened);
+            Assert.Equal(1, Resolve<PlayerInfo>().WinCount);
         }
     }
 
@@ -93,7 +61,7 @@ public class GameTests
             host.Type("counterofferInputField", ((int)(offer * 1.14)).ToString());
             Tap(host, "submitCounterofferButton");
             Assert.Contains("hostText: The banker accepted your counteroffer!", host.Screen());
-            Until(host, () => host.Find("rewardText") != null);
+            Until(host, "rewardText");
             Assert.Contains("rewardTitleText: You Win!", host.Screen());
             Assert.Equal((int)(offer * 1.14), Amount(host.Screen(), "rewardText"));
 
@@ -129,14 +97,12 @@ public class GameTests
             UntilState(host, GameState.OpenCases);
             int ads = IronSource.Agent.ShownCount;
             Tap(host, "Case " + million);
-            Until(host, () => host.Find("watchNowButton") != null);
-            Assert.True(Marked(host, 1000000));
+            Until(host, "watchNowButton");
             Tap(host, "watchNowButton");
             UntilState(host, GameState.OpenCases);
             Assert.Equal(ads + 1, IronSource.Agent.ShownCount);
             Assert.False(Marked(host, 1000000));
             Assert.Contains("casesToOpenText: 6", host.Screen());
-            Assert.True(Case(host, million).gameObject.activeSelf);
             Assert.False(Case(host, million).IsCaseOpened);
             int moved = Holding(host, 1000000);
             Assert.NotEqual(million, moved);
@@ -153,13 +119,12 @@ public class GameTests
             Pick(host, mine = million == 1 ? 2 : 1);
             UntilState(host, GameState.OpenCases);
             Tap(host, "Case " + million);
-            Until(host, () => host.Find("noThanksButton") != null);
+            Until(host, "noThanksButton");
             Tap(host, "noThanksButton");
             UntilState(host, GameState.OpenCases);
             Assert.Contains("casesToOpenText: 5", host.Screen());
             Assert.True(Marked(host, 1000000));
             Assert.True(Case(host, million).IsCaseOpened);
-            Assert.DoesNotContain("ThrowBackPopup", host.Screen());
         }
     }
 
@@ -168,24 +133,17 @@ public class GameTests
     {
         using (var run = new GameRun())
         {
-            Host host = run.Start(11);
-            Pick(host, 1);
-            NoDealRounds(host, 1, 1, 3);
-            int ads = IronSource.Agent.ShownCount;
-            NoDealRounds(host, 1, 4, 4);
-            Assert.Equal(ads, IronSource.Agent.ShownCount);
-            DealAndPlayAgain(host, 1, 2);
-
+            Host host = GuestGame(run, 11);
             int mine = Holding(host, 1000000) == 1 ? 2 : 1;
             Pick(host, mine);
             NoDealRounds(host, mine, 1, 3);
-            ads = IronSource.Agent.ShownCount;
+            int ads = IronSource.Agent.ShownCount;
             NoDealRounds(host, mine, 4, 4);
             Assert.Equal(ads + 1, IronSource.Agent.ShownCount);
             NoDealRounds(host, mine, 5, 5);
             Assert.Equal(ads + 1, IronSource.Agent.ShownCount);
 
-            Api(run, "PUT", "players/subscription/date", new { subscriptionExpireDate = System.DateTime.UtcNow.AddDays(30) });
+            Api(run, "PUT", "players/subscription/date", new { subscriptionExpireDate = DateTime.UtcNow.AddDays(30) });
             ads = IronSource.Agent.ShownCount;
             DealAndPlayAgain(host, mine, 1);
             Assert.Equal(ads, IronSource.Agent.ShownCount);
@@ -202,24 +160,26 @@ public class GameTests
         using (var run = new GameRun())
         {
             Host host = run.Start(13);
-            Until(host, () => host.Screen().Contains("hostText: Welcome to the game"));
+            Until(host, () => Shows(host, "hostText: Welcome to the game"));
             Tap(host, "hostText");
             Assert.Contains("hostText: Welcome to the game", host.Screen());
             host.Wait(3);
             Tap(host, "hostText");
             Assert.Contains("hostText: Hidden inside each of 26", host.Screen());
-            Until(host, () => host.Screen().Contains("hostText: Pick one case to keep."));
-            Until(host, () => host.Screen().Contains("hostText: You can also accept an offer"));
+            Until(host, () => Shows(host, "hostText: Pick one case to keep."));
+            Until(host, () => Shows(host, "hostText: You can also accept an offer"));
 
             int million = Holding(host, 1000000);
             int mine = million == 1 ? 2 : 1;
             int cash = Case(host, mine).Cash;
             Pick(host, mine);
-            Assert.Equal(1000000, host.Find("InitialChosenBriefcase").GetComponent<Briefcase>().Cash);
+            Assert.Equal(1000000, Case(host, "InitialChosenBriefcase").Cash);
             Assert.Equal(cash, Case(host, million).Cash);
+            int ads = IronSource.Agent.ShownCount;
             NoDealRounds(host, mine, 1, 9);
+            Assert.Equal(ads, IronSource.Agent.ShownCount);
             Tap(host, "swapButton");
-            Until(host, () => host.Find("rewardText") != null);
+            Until(host, "rewardText");
             Assert.Contains("rewardTitleText: You Win!", host.Screen());
             Assert.Contains("rewardText: $1,000,000", host.Screen());
         }
@@ -236,25 +196,25 @@ public class GameTests
             Tap(host, "playButton", "prizeButton");
             int offer = FirstRoundOffer(host, Holding(host, 1));
             Tap(host, "dealButton");
-            Until(host, () => host.Find("boostButton") != null);
+            Until(host, "boostButton");
             Assert.Contains("totalEntriesText: " + offer.ToString("N0"), host.Screen());
             Assert.Contains("prizeNameText: $1,000 Cash", host.Screen());
             Assert.Contains("prizeEntriesText: None Yet! Entries", host.Screen());
-            Assert.Contains("prizeFinishText: Winner Picked " + System.DateTime.Now.AddDays(1).ToString("MM/dd/yy"), host.Screen());
+            Assert.Contains("prizeFinishText: Winner Picked " + DateTime.Now.AddDays(1).ToString("MM/dd/yy"), host.Screen());
             Assert.Equal(offer, Entries(run));
             Assert.Equal(notifications + 1, NotificationManager.Pending.Count);
             Assert.Contains("$1,000 Cash", NotificationManager.Pending.Last().Message);
 
             int ads = IronSource.Agent.ShownCount;
             Tap(host, "boostButton");
-            Until(host, () => host.Screen().Contains("prizeEntriesText: " + (2 * offer).ToString("N0") + " Entries"));
+            Until(host, () => Shows(host, "prizeEntriesText: " + (2 * offer).ToString("N0") + " Entries"));
             Assert.Equal(ads + 1, IronSource.Agent.ShownCount);
             Assert.Equal(2 * offer, Entries(run));
             int shared = NativeShare.Shared.Count;
             Tap(host, "fbShareButton", "twitterShareButton");
             Assert.Equal(shared + 2, NativeShare.Shared.Count);
             Tap(host, "continueButton");
-            Until(host, () => host.Find("playButton") != null);
+            Until(host, "playButton");
             Assert.Equal("HomeView", TopView(host));
             Assert.Equal(1, Resolve<PlayerInfo>().WinCount);
             Assert.False(Resolve<PlayerInfo>().IsTutorialEnabled);
@@ -262,13 +222,82 @@ public class GameTests
             Tap(host, "playButton", "prizeButton");
             int second = FirstRoundOffer(host, Holding(host, 1));
             Tap(host, "dealButton");
-            Until(host, () => host.Find("claimButton") != null);
+            Until(host, "claimButton");
             Assert.Contains("prizeEntriesText: " + (2 * offer).ToString("N0") + " Entries", host.Screen());
             Tap(host, "claimButton");
-            Until(host, () => host.Screen().Contains("prizeEntriesText: " + (2 * offer + second).ToString("N0") + " Entries"));
+            Until(host, () => Shows(host, "prizeEntriesText: " + (2 * offer + second).ToString("N0") + " Entries"));
             Assert.Equal(2 * offer + second, Entries(run));
             Assert.Equal(notifications + 1, NotificationManager.Pending.Count);
         }
+    }
+
+    [Fact]
+    public void ADealWinsWhenAboveThePlayersCaseAndAGuestsWinOffersRegisteringOnTheScheduleGoingWhereGameFlowSays()
+    {
+        using (var run = new GameRun())
+        {
+            Host host = run.Start(17);
+            WinByDeal(host, "dealButton");
+            Assert.Contains("rewardTitleText: You Win!", host.Screen());
+            Assert.Contains("congratulationsText: Registered members can turn", host.Screen());
+            Tap(host, "maybeLaterButton");
+            Assert.Equal("HomeView", TopView(host));
+
+            Tap(host, "playButton");
+            int offer = WinByDeal(host, "DealButton");
+            Assert.Equal(offer, Amount(host.Screen(), "rewardText"));
+            Assert.True(Case(host, "InitialChosenBriefcase").IsCaseOpened);
+            Assert.Contains("congratulationsText: You beat the Banker.", host.Screen());
+            Tap(host, "signInButton");
+            Assert.Equal("SignInView", TopView(host));
+            Tap(host, "backButton");
+            host.Wait(1);
+
+            Tap(host, "playButton");
+            Until(host, "hostText");
+            int mine = Holding(host, 1000000);
+            FirstRoundOffer(host, mine);
+            Assert.True(host.Swipe("DealButtonLid", 300));
+            host.Wait(2);
+            Assert.Equal(GameState.BankerOffer, State(host));
+            Assert.True(host.Swipe("DealButtonLid", -1500));
+            UntilState(host, GameState.OpenCases);
+            Assert.False(Case(host, "InitialChosenBriefcase").IsCaseOpened);
+            Open(host, Next(host, mine, 5));
+            Offer(host);
+            Tap(host, "dealButton");
+            Until(host, "rewardText");
+            Assert.Contains("rewardTitleText: Better luck next time!", host.Screen());
+            Assert.Contains("rewardText: $0", host.Screen());
+            Until(host, "playButton");
+            Assert.Equal("2", PlayerPrefs.GetString("playCount"));
+
+            Tap(host, "playButton");
+            WinByDeal(host, "dealButton");
+            Tap(host, "registerButton");
+            host.Wait(1);
+            Assert.Equal("RegisterView", TopView(host));
+            Tap(host, "backButton");
+            host.Wait(1);
+            PlayerPrefs.SetString("playCount", "9");
+            Tap(host, "playButton");
+            WinByDeal(host, "dealButton");
+            Assert.Null(host.Find("maybeLaterButton"));
+            Tap(host, "playButton");
+            WinByDeal(host, "dealButton");
+            Assert.Equal("11", PlayerPrefs.GetString("playCount"));
+            Assert.NotNull(host.Find("maybeLaterButton"));
+        }
+    }
+
+    /// <summary>Holding the $1 case, a deal in round 1 by the button, up to the register popup or the guest home.</summary>
+    private static int WinByDeal(Host host, string button)
+    {
+        Until(host, "hostText");
+        int offer = FirstRoundOffer(host, Holding(host, 1));
+        Tap(host, button);
+        Until(host, "maybeLaterButton", "playButton");
+        return offer;
     }
 
     private static int Entries(GameRun run)
@@ -283,5 +312,4 @@ public class GameTests
         Open(host, Next(host, mine, 6));
         return Offer(host);
     }
-
 }

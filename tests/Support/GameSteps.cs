@@ -25,7 +25,7 @@ public static class GameSteps
         Host host = run.Start(seed);
         Pick(host, 1);
         DealAndPlayAgain(host, 1, 6);
-        Until(host, () => host.Find("hostText") != null);
+        Until(host, "hostText");
         return host;
     }
 
@@ -45,6 +45,16 @@ public static class GameSteps
         }
     }
 
+    public static void Until(Host host, params string[] names)
+    {
+        Until(host, () => names.Any(name => host.Find(name) != null));
+    }
+
+    public static bool Shows(Host host, string text)
+    {
+        return host.Screen().Contains(text);
+    }
+
     public static void UntilState(Host host, GameState state)
     {
         Until(host, () => State(host) == state);
@@ -52,7 +62,12 @@ public static class GameSteps
 
     public static Briefcase Case(Host host, int number)
     {
-        return host.Find("Case " + number, true).GetComponent<Briefcase>();
+        return Case(host, "Case " + number);
+    }
+
+    public static Briefcase Case(Host host, string name)
+    {
+        return host.Find(name, true).GetComponent<Briefcase>();
     }
 
     public static List<Briefcase> Cases(Host host)
@@ -60,7 +75,6 @@ public static class GameSteps
         return Enumerable.Range(1, 26).Select(n => Case(host, n)).ToList();
     }
 
-    /// <summary>The number of the case holding the amount.</summary>
     public static int Holding(Host host, int cash)
     {
         return Cases(host).First(c => c.Cash == cash).CaseIndex;
@@ -72,7 +86,7 @@ public static class GameSteps
         Tap(host, "Case " + number);
     }
 
-    /// <summary>Opens the cases in turn, each once the game waits for the next.</summary>
+    /// <summary>Opens the cases in turn.</summary>
     public static void Open(Host host, params int[] numbers)
     {
         foreach (int number in numbers)
@@ -119,12 +133,11 @@ public static class GameSteps
 
     public static void PlayAgain(Host host)
     {
-        Until(host, () => host.Find("maybeLaterButton") != null || host.Find("playButton") != null);
+        Until(host, "maybeLaterButton", "playButton");
         if (host.Find("maybeLaterButton") != null) Tap(host, "maybeLaterButton");
         Tap(host, "playButton");
     }
 
-    /// <summary>Waits for the banker's offer on the game view and reads it.</summary>
     public static int Offer(Host host)
     {
         Until(host, () => State(host) == GameState.BankerOffer && host.Find("dealButton") != null);
@@ -136,7 +149,7 @@ public static class GameSteps
         return int.Parse(Regex.Match(screen, text + @": \$([\d,]+)").Groups[1].Value.Replace(",", ""));
     }
 
-    /// <summary>Whether the amount's cell on the money board is marked opened (dimmed).</summary>
+    /// <summary>Whether the amount's cell on the money board is dimmed.</summary>
     public static bool Marked(Host host, int cash)
     {
         Text cell = host.Find("GameView(Clone)").GetComponentsInChildren<Text>(true).First(t => t.text == "$" + cash.ToString("N0"));
