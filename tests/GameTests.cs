@@ -197,6 +197,7 @@ public class GameTests
             int offer = FirstRoundOffer(host, Holding(host, 1));
             Tap(host, "dealButton");
             Until(host, "boostButton");
+            Assert.DoesNotContain("[continueButton]", host.Screen());
             Assert.Contains("totalEntriesText: " + offer.ToString("N0"), host.Screen());
             Assert.Contains("prizeNameText: $1,000 Cash", host.Screen());
             Assert.Contains("prizeEntriesText: None Yet! Entries", host.Screen());
@@ -225,6 +226,7 @@ public class GameTests
             Until(host, "claimButton");
             Assert.Contains("prizeEntriesText: " + (2 * offer).ToString("N0") + " Entries", host.Screen());
             Tap(host, "claimButton");
+            Assert.DoesNotContain("[boostButton]", host.Screen());
             Until(host, () => Shows(host, "prizeEntriesText: " + (2 * offer + second).ToString("N0") + " Entries"));
             Assert.Equal(2 * offer + second, Entries(run));
             Assert.Equal(notifications + 1, NotificationManager.Pending.Count);

@@ -264,7 +264,7 @@ public class HomeTests
             Tap(host, "wowButton");
             host.Wait(1);
             Assert.Contains("== AddressPopup(Clone) ==", host.Screen());
-            Assert.Equal(1, JArray.Parse(unseen()).Count);
+            Assert.Single(JArray.Parse(unseen()));
 
             host = run.Start();
             host.Wait(1);
