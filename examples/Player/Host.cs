@@ -133,6 +133,7 @@ namespace DealOrNoDeal.Player
                         if (!string.IsNullOrEmpty(text)) sb.Append("  ").Append(go.name).Append(": ").Append(oneLine(text)).Append('\n');
                         if (c is InputField) sb.Append("  ").Append(go.name).Append(" (input): ").Append(oneLine(((InputField)c).text)).Append('\n');
                         if (c is Button) sb.Append("  [").Append(go.name).Append(((Button)c).IsInteractable() ? "" : " (disabled)").Append("]\n");
+                        if (c is Slider) sb.Append("  ").Append(go.name).Append(" (slider): ").Append(((Slider)c).value).Append('\n');
                         if (c is Toggle) sb.Append("  [").Append(go.name).Append(((Toggle)c).isOn ? ": on" : ": off").Append("]\n");
                     }
                 }
