@@ -4,21 +4,10 @@ namespace DealOrNoDeal.UI.Flow
 {
     public partial class GuestFlow
     {
-        /// <summary>
-        /// Reports a store expiry date later than the server's to the server; otherwise succeeds
-        /// at once.
-        /// </summary>
+        /// <summary>The same subscription check as the home flow's.</summary>
         private AsyncTask checkSubscription()
         {
-            var storeExpireDate = iapService.GetSubscriptionExpireDate();
-            if (storeExpireDate > playerInfo.ExpireDate)
-            {
-                return userService.PlayerSubscribed(storeExpireDate);
-            }
-
-            var result = new AsyncTask();
-            result.Success();
-            return result;
+            return HomeFlow.CheckSubscription(iapService, playerInfo, userService);
         }
     }
 }

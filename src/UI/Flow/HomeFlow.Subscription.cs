@@ -1,14 +1,20 @@
 using DCCommons.Utils;
+using DealOrNoDeal.Networking.Rest.Service;
 
 namespace DealOrNoDeal.UI.Flow
 {
     public partial class HomeFlow
     {
+        private AsyncTask checkSubscription()
+        {
+            return CheckSubscription(iapService, playerInfo, userService);
+        }
+
         /// <summary>
         /// Reports a store expiry date later than the server's to the server; otherwise succeeds
-        /// at once.
+        /// at once. The guest flow runs the same check.
         /// </summary>
-        private AsyncTask checkSubscription()
+        internal static AsyncTask CheckSubscription(IAPService iapService, PlayerInfo playerInfo, UserService userService)
         {
             var storeExpireDate = iapService.GetSubscriptionExpireDate();
             if (storeExpireDate > playerInfo.ExpireDate)
