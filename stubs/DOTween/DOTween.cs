@@ -15,16 +15,12 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InBack, OutBack, InOutBack
+        Linear, OutQuad, InOutQuad, OutBack
     }
 
     public enum RotateMode
     {
-        Fast,
-        FastBeyond360,
-        WorldAxisAdd,
-        LocalAxisAdd
+        Fast
     }
 
     /// <summary>Runs the active tweens each frame.</summary>
@@ -173,16 +169,15 @@ namespace DG.Tweening
             return Color(target, getter, setter, c => new Color(c.r, c.g, c.b, alpha), duration);
         }
 
-        /// <summary>Euler angles lerped from the start to the end; Fast takes each axis the short way round.</summary>
-        internal static Tweener Rotation(Transform target, Func<Quaternion> getter, Action<Quaternion> setter, Vector3 end, float duration, RotateMode mode)
+        /// <summary>Euler angles lerped from the start to the end, each axis the short way round (RotateMode.Fast).</summary>
+        internal static Tweener Rotation(Transform target, Func<Quaternion> getter, Action<Quaternion> setter, Vector3 end, float duration)
         {
             Vector3 from = Vector3.zero, to = end;
             return new Tweener(target, duration, () =>
             {
                 from = getter().eulerAngles;
-                if (mode == RotateMode.Fast) to = from + new Vector3(Mathf.DeltaAngle(from.x, end.x), Mathf.DeltaAngle(from.y, end.y), Mathf.DeltaAngle(from.z, end.z));
-                else if (mode != RotateMode.FastBeyond360) to = from + end;
-            }, e => setter(Quaternion.Euler(e >= 1f && mode == RotateMode.Fast ? end : Vector3.LerpUnclamped(from, to, e))));
+                to = from + new Vector3(Mathf.DeltaAngle(from.x, end.x), Mathf.DeltaAngle(from.y, end.y), Mathf.DeltaAngle(from.z, end.z));
+            }, e => setter(Quaternion.Euler(e >= 1f ? end : Vector3.LerpUnclamped(from, to, e))));
         }
     }
 
@@ -191,7 +186,7 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.ease = ease == Ease.Unset ? Ease.OutQuad : ease;
+            t.ease = ease;
             return t;
         }
 
@@ -221,16 +216,6 @@ namespace DG.Tweening
             return Tweener.Vector(target, () => target.position, v => target.position = v, v => new Vector3(v.x, endValue, v.z), duration);
         }
 
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-        {
-            return Tweener.Vector(target, () => target.localPosition, v => target.localPosition = v, _ => endValue, duration);
-        }
-
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Tweener.Vector(target, () => target.localPosition, v => target.localPosition = v, v => new Vector3(endValue, v.y, v.z), duration);
-        }
-
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
         {
             return Tweener.Vector(target, () => target.localPosition, v => target.localPosition = v, v => new Vector3(v.x, endValue, v.z), duration);
@@ -238,12 +223,12 @@ namespace DG.Tweening
 
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
-            return Tweener.Rotation(target, () => target.rotation, q => target.rotation = q, endValue, duration, mode);
+            return Tweener.Rotation(target, () => target.rotation, q => target.rotation = q, endValue, duration);
         }
 
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
-            return Tweener.Rotation(target, () => target.localRotation, q => target.localRotation = q, endValue, duration, mode);
+            return Tweener.Rotation(target, () => target.localRotation, q => target.localRotation = q, endValue, duration);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -283,16 +268,6 @@ namespace DG.Tweening
             return Tweener.Float(target, () => target.alpha, a => target.alpha = a, endValue, duration);
         }
 
-        public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
-        {
-            return Tweener.Color(target, () => target.color, c => target.color = c, _ => endValue, duration);
-        }
-
-        public static Tweener DOColor(this Graphic target, Color endValue, float duration)
-        {
-            return Tweener.Color(target, () => target.color, c => target.color = c, _ => endValue, duration);
-        }
-
         public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
 
     }
@@ -302,23 +277,12 @@ namespace DG.Tweening
     {
         internal static float Evaluate(Ease ease, float t)
         {
-            const float s = 1.70158f, pi = Mathf.PI;
+            const float s = 1.70158f;
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1f - Mathf.Cos(t * pi / 2f);
-                case Ease.OutSine: return Mathf.Sin(t * pi / 2f);
-                case Ease.InOutSine: return -0.5f * (Mathf.Cos(pi * t) - 1f);
-                case Ease.InQuad: return t * t;
                 case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : -2f * t * t + 4f * t - 1f;
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1f + Mathf.Pow(t - 1f, 3);
-                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f + 4f * Mathf.Pow(t - 1f, 3);
-                case Ease.InBack: return t * t * ((s + 1f) * t - s);
                 case Ease.OutBack: return (t - 1f) * (t - 1f) * ((s + 1f) * (t - 1f) + s) + 1f;
-                case Ease.InOutBack:
-                    float s2 = s * 1.525f, u = 2f * t;
-                    return u < 1f ? 0.5f * u * u * ((s2 + 1f) * u - s2) : 0.5f * ((u - 2f) * (u - 2f) * ((s2 + 1f) * (u - 2f) + s2) + 2f);
                 default: return -t * (t - 2f);
             }
         }

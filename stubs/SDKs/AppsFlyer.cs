@@ -7,12 +7,10 @@ public static class AppsFlyer
 {
     public class TrackedEvent
     {
-        public string Name { get; }
         public Dictionary<string, string> Values { get; }
 
-        public TrackedEvent(string name, Dictionary<string, string> values)
+        public TrackedEvent(Dictionary<string, string> values)
         {
-            Name = name;
             Values = values;
         }
     }
@@ -39,7 +37,7 @@ public static class AppsFlyer
     public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
     {
         var values = new Dictionary<string, string>(eventValues);
-        trackedEvents.Add(new TrackedEvent(eventName, values));
+        trackedEvents.Add(new TrackedEvent(values));
         var pairs = new List<string>();
         foreach (var pair in values)
         {

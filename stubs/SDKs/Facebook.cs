@@ -32,14 +32,9 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            var random = new System.Random();
-            var token = new AccessToken(
-                "EAA" + Guid.NewGuid().ToString("N"),
-                random.NextInt64(100000000000000, 1000000000000000).ToString(),
-                DateTime.UtcNow.AddDays(60),
-                new List<string>(permissions));
+            var token = new AccessToken("EAA" + Guid.NewGuid().ToString("N"));
             AccessToken.CurrentAccessToken = token;
-            Debug.Log("FB logged in as user " + token.UserId + " with [" + string.Join(", ", token.Permissions) + "]");
+            Debug.Log("FB logged in with [" + string.Join(", ", permissions) + "]");
             callback?.Invoke(new LoginResult(token));
         }
 
@@ -59,16 +54,10 @@ namespace Facebook.Unity
         public static AccessToken CurrentAccessToken { get; internal set; }
 
         public string TokenString { get; }
-        public string UserId { get; }
-        public DateTime ExpirationTime { get; }
-        public IEnumerable<string> Permissions { get; }
 
-        public AccessToken(string tokenString, string userId, DateTime expirationTime, IEnumerable<string> permissions)
+        public AccessToken(string tokenString)
         {
             TokenString = tokenString;
-            UserId = userId;
-            ExpirationTime = expirationTime;
-            Permissions = permissions;
         }
     }
 

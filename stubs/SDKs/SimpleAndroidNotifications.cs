@@ -24,15 +24,11 @@ namespace Assets.SimpleAndroidNotifications
         public class Notification
         {
             public int Id { get; }
-            public TimeSpan Delay { get; }
-            public string Title { get; }
             public string Message { get; }
 
-            public Notification(int id, TimeSpan delay, string title, string message)
+            public Notification(int id, string message)
             {
                 Id = id;
-                Delay = delay;
-                Title = title;
                 Message = message;
             }
         }
@@ -45,7 +41,7 @@ namespace Assets.SimpleAndroidNotifications
         public static int SendWithAppIcon(TimeSpan delay, string title, string message, Color color,
             NotificationIcon smallIcon = NotificationIcon.Event)
         {
-            var notification = new Notification(++lastId, delay, title, message);
+            var notification = new Notification(++lastId, message);
             pending.Add(notification);
             Debug.Log("Notification " + notification.Id + " scheduled in " + delay + ": " + title + " - " + message);
             return notification.Id;

@@ -25,12 +25,4 @@ public class UniWebView : MonoBehaviour
         IsShown = true;
         Debug.Log("UniWebView shows " + Url + " in (" + Frame.x + ", " + Frame.y + ", " + Frame.width + ", " + Frame.height + ")");
     }
-
-    /// <summary>
-    /// Stand-in only: the host presses a device key (e.g. 4, Android back) while the web view has focus.
-    /// </summary>
-    public void HostPressKey(int keyCode)
-    {
-        OnKeyCodeReceived?.Invoke(this, keyCode);
-    }
 }

@@ -14,8 +14,7 @@
 //   Engine.Await(Task task, Action then)          then runs at the start of the next frame after task ends; the frame
 //                                                 loop waits for the task, so game time never runs ahead of a reply.
 //   Engine.Updated                                event raised once a frame after coroutines.
-//   Engine.Errors                                 every Debug.LogError/LogException message, in order.
-//   Input.HostPress / HostTouch, Screen.width/height, Application.platform, PlayerPrefs.FilePath,
+//   Input.HostPress / HostTouch, Screen.width/height, PlayerPrefs.FilePath,
 //   Resources.FillBlanks(component), Random.InitState(seed): see those classes.
 using System;
 using System.Collections;
@@ -34,7 +33,6 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         public static event Action Updated;
-        public static readonly List<string> Errors = new List<string>();
 
         internal static int prefabMode;
         private static int suspended;
@@ -119,7 +117,7 @@ namespace UnityEngine
             foreach (Invocation i in invokes.ToArray())
             {
                 if (Time.timeValue < i.at || !invokes.Contains(i)) continue;
-                if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
+                i.at += i.repeat;
                 if (!sendMessage(i.owner, i.method, null)) Debug.LogError("Trying to Invoke method: " + i.method + " couldn't be called.");
             }
             foreach (Animator a in animators.ToArray()) a.tick();
@@ -539,7 +537,6 @@ namespace UnityEngine
 
         public static float time { get { return (float)timeValue; } }
         public static float deltaTime { get { return Engine.FrameTime * scale; } }
-        public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -558,15 +555,10 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
+        Android = 11
     }
 
-    /// <summary>The application; the host may set the platform (Android by default). OpenedURLs lists the URLs opened.</summary>
+    /// <summary>The application, on an Android phone. OpenedURLs lists the URLs opened.</summary>
     public static class Application
     {
         public static RuntimePlatform platform = RuntimePlatform.Android;
@@ -583,23 +575,14 @@ namespace UnityEngine
         public static int height = 1920;
     }
 
-    /// <summary>Logs to standard output; errors are also kept in Engine.Errors.</summary>
+    /// <summary>Logs to standard output.</summary>
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 
-        public static void LogError(object message)
-        {
-            Engine.Errors.Add(Convert.ToString(message));
-            Console.WriteLine("Error: " + message);
-        }
-
-        public static void LogException(Exception exception)
-        {
-            Engine.Errors.Add(exception.ToString());
-            Console.WriteLine("Exception: " + exception);
-        }
+        public static void LogError(object message) { Console.WriteLine("Error: " + message); }
+        public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
     }
 }
 

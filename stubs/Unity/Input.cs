@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's input and picking (UnityEngine: Input, Touch, Camera, Physics, RaycastHit, Collider,
+// Stand-in for the Unity engine's input and picking (UnityEngine: Input, Touch, Camera, Physics, RaycastHit,
 // LayerMask); a plain replacement so the game's scripts run. There is no geometry: the host says which object the
 // pointer is over, and Physics.Raycast hits that object.
 //
@@ -73,7 +73,6 @@ namespace UnityEngine
         }
 
         public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == downFrame; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == upFrame; }
         public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount >= downFrame && Time.frameCount < upFrame; }
 
         public static int touchCount { get { return touchOn ? 1 : 0; } }
@@ -95,7 +94,7 @@ namespace UnityEngine
                 IPointerClickHandler[] handlers = t.GetComponents<IPointerClickHandler>()
                     .Where(h => !(h is Behaviour) || ((Behaviour)h).isActiveAndEnabled).ToArray();
                 if (handlers.Length == 0) continue;
-                PointerEventData data = new PointerEventData(EventSystem.current) { position = mousePosition, pointerPress = t.gameObject };
+                PointerEventData data = new PointerEventData { position = mousePosition, pointerPress = t.gameObject };
                 foreach (IPointerClickHandler h in handlers)
                 {
                     try
@@ -127,7 +126,7 @@ namespace UnityEngine
 
         public static Camera main
         {
-            get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
+            get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); }
         }
 
         public Ray ScreenPointToRay(Vector3 position)
@@ -138,36 +137,24 @@ namespace UnityEngine
         }
     }
 
-    public class Collider : Component
-    {
-    }
-
     public struct RaycastHit
     {
         public Transform transform { get; internal set; }
-        public Collider collider { get { return transform == null ? null : transform.GetComponent<Collider>(); } }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
-    /// <summary>A ray hits the object the host's pointer is over, when it is an active 3D object on a layer in the
-    /// mask (UI objects are not hit).</summary>
+    /// <summary>A ray hits the object the host's pointer is over, when it is an active 3D object not on the Ignore Raycast
+    /// layer (UI objects are not hit).</summary>
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();
             GameObject target = Input.pointerTarget;
-            if (target == null || !target.activeInHierarchy || target.transform is RectTransform || (layerMask & (1 << target.layer)) == 0)
+            if (target == null || !target.activeInHierarchy || target.transform is RectTransform || (DefaultRaycastLayers & (1 << target.layer)) == 0)
                 return false;
-            float distance = Vector3.Distance(ray.origin, target.transform.position);
-            if (distance > maxDistance) return false;
-            hitInfo = new RaycastHit { transform = target.transform, point = target.transform.position, distance = distance };
+            hitInfo = new RaycastHit { transform = target.transform };
             return true;
         }
     }
@@ -183,11 +170,6 @@ namespace UnityEngine
         public static int NameToLayer(string layerName)
         {
             return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            return layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | (1 << l));
         }
     }
 }

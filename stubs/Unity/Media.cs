@@ -27,20 +27,15 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
         public bool loop;
-        public bool mute;
         [NonSerialized] private bool playing;
         [NonSerialized] private double endsAt;
-        [NonSerialized] private double oneShotEndsAt;
 
         public bool isPlaying
         {
             get
             {
-                if (!isActiveAndEnabled) return false;
-                return Time.unscaledValue < oneShotEndsAt
-                    || playing && clip != null && (loop || Time.unscaledValue < endsAt);
+                return isActiveAndEnabled && playing && clip != null && (loop || Time.unscaledValue < endsAt);
             }
         }
 
@@ -53,18 +48,7 @@ namespace UnityEngine
             endsAt = Time.unscaledValue + delay + (clip == null ? 0f : clip.length);
         }
 
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip != null && isActiveAndEnabled) oneShotEndsAt = Math.Max(oneShotEndsAt, Time.unscaledValue + clip.length);
-        }
-
-        public void Stop()
-        {
-            playing = false;
-            oneShotEndsAt = 0;
-        }
+        public void Stop() { playing = false; }
 
         internal override void refreshState()
         {
@@ -106,10 +90,7 @@ namespace UnityEngine
         internal string name;
 
         public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
-        public bool loop { get; internal set; }
         public int shortNameHash { get { return Animator.StringToHash(name); } }
-        public bool IsName(string name) { return this.name != null && this.name == name; }
     }
 
     /// <summary>
@@ -181,13 +162,7 @@ namespace UnityEngine
         {
             refreshState();
             if (current == null) return new AnimatorStateInfo();
-            return new AnimatorStateInfo
-            {
-                name = current.name,
-                length = current.length,
-                loop = current.isLooping,
-                normalizedTime = current.length > 0f ? clipTime / current.length : 1f
-            };
+            return new AnimatorStateInfo { name = current.name, length = current.length };
         }
 
         internal override void refreshState()
@@ -359,62 +334,16 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
     }
 
-    /// <summary>An image: only its size is kept, read from PNG or JPEG bytes by LoadImage.</summary>
+    /// <summary>An image: only its name is kept.</summary>
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-
-        public bool LoadImage(byte[] data)
-        {
-            int w = 0, h = 0;
-            if (data != null && data.Length > 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-            {
-                w = bigEndian(data, 16);
-                h = bigEndian(data, 20);
-            }
-            else if (data != null && data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8)
-            {
-                for (int i = 2; i + 9 < data.Length && data[i] == 0xFF; i += 2 + (data[i + 2] << 8 | data[i + 3]))
-                {
-                    byte marker = data[i + 1];
-                    if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                    {
-                        h = data[i + 5] << 8 | data[i + 6];
-                        w = data[i + 7] << 8 | data[i + 8];
-                        break;
-                    }
-                }
-            }
-            if (w <= 0 || h <= 0)
-            {
-                width = height = 8;
-                return false;
-            }
-            width = w;
-            height = h;
-            return true;
-        }
-
-        private static int bigEndian(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }
     }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, name = texture == null ? "" : texture.name };
-        }
     }
 
     public class ScriptableObject : Object
@@ -428,7 +357,6 @@ namespace UnityEngine
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-        private byte[] data = new byte[0];
         private string failure;
 
         public WWW(string url)
@@ -446,7 +374,6 @@ namespace UnityEngine
                 if (!new Uri(url).IsLoopback) throw new HttpRequestException("Not reachable from here: " + url);
                 using (HttpResponseMessage response = await client.GetAsync(url).ConfigureAwait(false))
                 {
-                    data = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
@@ -461,16 +388,8 @@ namespace UnityEngine
         public string error { get { return isDone ? failure : null; } }
         public override bool keepWaiting { get { return !isDone; } }
 
-        /// <summary>A new texture from the downloaded bytes (an 8x8 one when they are not an image).</summary>
-        public Texture2D texture
-        {
-            get
-            {
-                Texture2D texture = new Texture2D(2, 2) { name = url };
-                texture.LoadImage(isDone ? data : null);
-                return texture;
-            }
-        }
+        /// <summary>A new texture named after the download's address.</summary>
+        public Texture2D texture { get { return new Texture2D { name = url }; } }
 
         public void Dispose() { }
     }
@@ -480,14 +399,7 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok,
-        NotInitialized,
-        AnalyticsDisabled,
-        TooManyItems,
-        SizeLimitReached,
-        TooManyRequests,
-        InvalidData,
-        UnsupportedPlatform
+        Ok
     }
 
     /// <summary>Custom analytics events are printed; SentEvents lists their names.</summary>

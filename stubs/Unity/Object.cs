@@ -9,7 +9,7 @@ using System.Linq;
 namespace UnityEngine
 {
     /// <summary>
-    /// Base of every engine object. A destroyed object compares equal to null and is false, as in Unity.
+    /// Base of every engine object. A destroyed object compares equal to null, as in Unity.
     /// </summary>
     public class Object
     {
@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
-        public int GetInstanceID() { return id; }
-
         internal static bool isNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
         public static bool operator ==(Object a, Object b)
@@ -32,7 +30,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return !isNull(o); }
         public override bool Equals(object other) { return other is Object ? this == (Object)other : other == null && destroyed; }
         public override int GetHashCode() { return id; }
         public override string ToString() { return (name ?? "") + " (" + GetType().Name + ")"; }
@@ -116,8 +113,6 @@ namespace UnityEngine
             Engine.refreshTree(this);
         }
 
-        public bool CompareTag(string tag) { return this.tag == tag; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
@@ -151,20 +146,6 @@ namespace UnityEngine
             found.AddRange(go.GetComponents<T>());
             foreach (Transform child in go.transform.children.ToArray()) collect(child.gameObject, includeInactive, found);
         }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            if (!Engine.sendMessage(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-        }
-    }
-
-    public enum SendMessageOptions
-    {
-        RequireReceiver,
-        DontRequireReceiver
     }
 
     /// <summary>Something attached to a GameObject.</summary>
@@ -181,7 +162,6 @@ namespace UnityEngine
         public Transform transform { get { return owner.transform; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
-        public bool CompareTag(string tag) { return owner.tag == tag; }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
@@ -229,10 +209,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this && c.routine == routine).ToArray()) c.stop();
         }
-
-        public void StopAllCoroutines() { Engine.stopCoroutines(this); }
-
-        public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation(this, methodName, time, -1f)); }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
@@ -341,11 +317,6 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class TooltipAttribute : Attribute
     {
         public TooltipAttribute(string tooltip) { }
@@ -355,12 +326,6 @@ namespace UnityEngine
     public sealed class RangeAttribute : Attribute
     {
         public RangeAttribute(float min, float max) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -114,7 +114,7 @@ namespace UnityEngine
         {
             Object asset;
             if (type == typeof(Material)) asset = new Material(Shader.Find("Standard"));
-            else if (type == typeof(Texture2D) || type == typeof(Texture)) asset = new Texture2D(8, 8);
+            else if (type == typeof(Texture2D) || type == typeof(Texture)) asset = new Texture2D();
             else if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
             else asset = (Object)Engine.newInstance(type);
             asset.name = name;
@@ -128,7 +128,6 @@ namespace UnityEngine
         private class Store
         {
             public Dictionary<string, int> Ints = new Dictionary<string, int>();
-            public Dictionary<string, float> Floats = new Dictionary<string, float>();
             public Dictionary<string, string> Strings = new Dictionary<string, string>();
         }
 
@@ -164,12 +163,6 @@ namespace UnityEngine
             return store.Ints.TryGetValue(key, out value) ? value : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            float value;
-            return store.Floats.TryGetValue(key, out value) ? value : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             string value;
@@ -177,12 +170,11 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { set(key, () => store.Ints[key] = value); }
-        public static void SetFloat(string key, float value) { set(key, () => store.Floats[key] = value); }
         public static void SetString(string key, string value) { set(key, () => store.Strings[key] = value); }
 
         public static bool HasKey(string key)
         {
-            return store.Ints.ContainsKey(key) || store.Floats.ContainsKey(key) || store.Strings.ContainsKey(key);
+            return store.Ints.ContainsKey(key) || store.Strings.ContainsKey(key);
         }
 
         public static void DeleteKey(string key) { set(key, () => { }); }
@@ -201,7 +193,6 @@ namespace UnityEngine
         private static void set(string key, Action write)
         {
             store.Ints.Remove(key);
-            store.Floats.Remove(key);
             store.Strings.Remove(key);
             write();
             Save();

@@ -128,8 +128,6 @@ namespace UnityEngine
     /// </summary>
     public sealed class RectTransform : Transform
     {
-        public Vector2 sizeDelta = new Vector2(100, 100);
-
         public Vector2 anchoredPosition
         {
             get { return localPosition; }

@@ -235,12 +235,6 @@ namespace Zenject
             return this;
         }
 
-        public ScopeBinder AsTransient()
-        {
-            binding.Single = false;
-            return this;
-        }
-
         /// <summary>Values handed to the constructor and [Inject] members, matched by type.</summary>
         public ScopeBinder WithArguments(params object[] arguments)
         {

@@ -141,18 +141,15 @@ namespace DCCommons.Networking.Rest
     /// <summary>A successful reply: the converted body and the headers by lower-case name.</summary>
     public class DCRestResponse<T>
     {
-        internal DCRestResponse(T body, Dictionary<string, List<string>> headers, int statusCode)
+        internal DCRestResponse(T body, Dictionary<string, List<string>> headers)
         {
             Body = body;
             Headers = headers;
-            StatusCode = statusCode;
         }
 
         public T Body { get; private set; }
 
         public Dictionary<string, List<string>> Headers { get; private set; }
-
-        public int StatusCode { get; private set; }
     }
 
     /// <summary>
@@ -220,7 +217,7 @@ namespace DCCommons.Networking.Rest
                     onFail?.Invoke(new TError { ExceptionMessage = e.Message });
                     return;
                 }
-                onSuccess?.Invoke(new DCRestResponse<T>(result, reply.Headers, reply.Status));
+                onSuccess?.Invoke(new DCRestResponse<T>(result, reply.Headers));
                 return;
             }
             TError error = null;
