@@ -13,7 +13,7 @@ namespace DealOrNoDeal.Player
 {
     /// <summary>
     /// Unity's host part: builds the game scene and plays it by commands (tap, type, swipe, wait, screen,
-    /// look). Each command but wait lets the game settle for SettleSeconds of game time after it.
+    /// look). After tap, type and swipe the game settles for SettleSeconds of game time; screen and look don't run it.
     /// </summary>
     public class Host
     {
@@ -148,7 +148,7 @@ namespace DealOrNoDeal.Player
         /// <summary>The object (inactive ones too): active flags, position, rotation, each component's fields.</summary>
         public string Look(string name)
         {
-            GameObject go = Find(name) ?? Find(name, true);
+            GameObject go = Find(name, false, true) ?? Find(name, true, true);
             if (go == null) return null;
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("{0}: activeSelf {1}, activeInHierarchy {2}, layer {3}, tag {4}\n", go.name, go.activeSelf, go.activeInHierarchy, go.layer, go.tag);
@@ -177,16 +177,19 @@ namespace DealOrNoDeal.Player
         }
 
         /// <summary>The active object of that name (or any, with includeInactive): the topmost popup's first, then the
-        /// topmost view's (a view still hiding lies under the new one), then the 3D scene's.</summary>
-        public GameObject Find(string name, bool includeInactive = false)
+        /// topmost view's (a view still hiding lies under the new one), then the 3D scene's. NAME#N is the N-th of them in
+        /// that order, each popup's and view's as screen lists them; with sceneOrder, the N-th in the scene's order.</summary>
+        public GameObject Find(string name, bool includeInactive = false, bool sceneOrder = false)
         {
-            foreach (Transform root in children(Scene.PopupContainer).Reverse().Concat(children(Scene.ViewContainer).Reverse()))
-            {
-                GameObject found = tree(root.gameObject, includeInactive).FirstOrDefault(g => g.name == name);
-                if (found != null) return found;
-            }
+            int cut = name.LastIndexOf('#'), n = 0;
+            if (cut > 0 && int.TryParse(name.Substring(cut + 1), NumberStyles.None, CultureInfo.InvariantCulture, out n) && n > 0) name = name.Substring(0, cut);
+            else n = 0;
             Transform canvas = Scene.ViewContainer.root;
-            return UnityEngine.Object.FindObjectsOfType<GameObject>(includeInactive).FirstOrDefault(g => g.name == name && g.transform.root != canvas);
+            GameObject[] scene = UnityEngine.Object.FindObjectsOfType<GameObject>(includeInactive);
+            IEnumerable<GameObject> found = sceneOrder && n > 0 ? scene
+                : children(Scene.PopupContainer).Reverse().Concat(children(Scene.ViewContainer).Reverse())
+                    .SelectMany(root => tree(root.gameObject, includeInactive)).Concat(scene.Where(g => g.transform.root != canvas));
+            return found.Where(g => g.name == name).Skip(n - 1).FirstOrDefault();
         }
 
         private static IEnumerable<Transform> children(Transform parent)
