@@ -114,7 +114,6 @@ namespace UnityEngine
         {
             Object asset;
             if (type == typeof(Material)) asset = new Material(Shader.Find("Standard"));
-            else if (type == typeof(Texture2D) || type == typeof(Texture)) asset = new Texture2D();
             else if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
             else asset = (Object)Engine.newInstance(type);
             asset.name = name;
