@@ -46,6 +46,7 @@ namespace DealOrNoDeal
         private int tapCount;
         private float lastTapTime = -1;
         private BriefCaseAsyncTask briefcaseOpeningProcess;
+        private Coroutine openingCoroutine;
         private float hidingTime;
 
         private Vector3 briefcaseOpenedRotation = new Vector3(86, 0, 0);
@@ -225,7 +226,7 @@ namespace DealOrNoDeal
             // pause. After it is open, a double tap completes the task and hides the case at once.
             if (!isCaseOpened)
             {
-                StopCoroutine(setOpeningState());
+                StopCoroutine(openingCoroutine);
                 StartCoroutine(setOpenedState(true));
             }
             else
@@ -247,7 +248,7 @@ namespace DealOrNoDeal
                     setIdleState();
                     break;
                 case ModelState.Opening:
-                    StartCoroutine(setOpeningState());
+                    openingCoroutine = StartCoroutine(setOpeningState());
                     break;
                 case ModelState.Opened:
                     StartCoroutine(setOpenedState());
@@ -319,7 +320,8 @@ namespace DealOrNoDeal
 
             yield return new WaitForSeconds(0.5f);
 
-            // Hide only for a finite hidingTime; the task succeeds after hiding.
+            // Hide only for a finite hidingTime; the task succeeds after hiding. Double taps are no
+            // longer watched, so a case kept visible stays visible.
             if (hidingTime != float.MaxValue)
             {
                 yield return new WaitForSeconds(hidingTime);
@@ -327,6 +329,7 @@ namespace DealOrNoDeal
                 gameObject.SetActive(false);  
             }
 
+            enabled = false;
             briefcaseOpeningProcess.Success();
         }
 

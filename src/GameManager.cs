@@ -338,13 +338,13 @@ namespace DealOrNoDeal
 
         /// <summary>
         /// Goes to Idle straight away so a second click during the camera focus cannot open another
-        /// case.
+        /// case. The player's own case and opened cases are not opened again.
         /// </summary>
         private void briefcaseOpeningController()
         {
             int caseIndex = getChosenCaseIndex();
 
-            if (caseIndex != -1)
+            if (caseIndex != -1 && caseIndex != initialChosenBriefcaseIndex && !cases[caseIndex - 1].IsCaseOpened)
             {
                 soundManager.PlayBriefcaseChosenSound();
                 gameViewPresentable.SetCashUiState(true);
@@ -937,17 +937,17 @@ namespace DealOrNoDeal
 
         /// <summary>
         /// Shuffles a copy so the cash table keeps its order. Random.Range with integers excludes
-        /// its upper bound, so r is always below i. Each swap also resets both cases touched, and
-        /// index 0 is only reset if some swap picks it.
+        /// its upper bound, so r is at most i and any case can keep its amount. Each swap also
+        /// resets both cases touched; the last step, i = 0, resets index 0.
         /// </summary>
         private void initializeCashInBriefcases()
         {
             int[] shuffledCash = new int[cash.Length];
             cash.CopyTo(shuffledCash, 0);
 
-            for (int i = shuffledCash.Length - 1; i > 0; i--)
+            for (int i = shuffledCash.Length - 1; i >= 0; i--)
             {
-                int r = UnityEngine.Random.Range(0, i);
+                int r = UnityEngine.Random.Range(0, i + 1);
                 int tmpCash = shuffledCash[i];
                 shuffledCash[i] = shuffledCash[r];
                 shuffledCash[r] = tmpCash;

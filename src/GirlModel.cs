@@ -218,13 +218,14 @@ public class GirlModel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// With FaceEmotion.None only the eye shape is applied, and originalJawRotation is never
-	/// captured, so it stays at zero.
+	/// With FaceEmotion.None only the eye shape is applied. originalJawRotation is captured first,
+	/// so JawBoneAnimation opens the jaw relative to its rest pose on every figure.
 	/// </summary>
 	private void SetUpFace()
 	{
 		int blendShapeIdx = -1;
 		bool hasHappyEyes = false;
+		originalJawRotation = jawBone.transform.localEulerAngles;
 
 		//set up emotion
 		switch (ModelSettings.faceEmotion)
@@ -246,11 +247,9 @@ public class GirlModel : MonoBehaviour
 				return;
 		}
 
-		// Random.Range with ints excludes the upper bound, so the random weight is always below
-		// emotionWeight, e.g. 0..69 for 70.
-		int weightToSet = ModelSettings.randomEmotionWeight ? Random.Range(0, ModelSettings.emotionWeight) : ModelSettings.emotionWeight;
-		// Captured here so JawBoneAnimation opens the jaw relative to its rest pose.
-		originalJawRotation = jawBone.transform.localEulerAngles;
+		// Random.Range with ints excludes the upper bound, so emotionWeight + 1 lets the random
+		// weight reach emotionWeight, e.g. 0..70 for 70.
+		int weightToSet = ModelSettings.randomEmotionWeight ? Random.Range(0, ModelSettings.emotionWeight + 1) : ModelSettings.emotionWeight;
 		//set up face emotion
 		bodyRenderers[0].SetBlendShapeWeight(blendShapeIdx, weightToSet);
 		//setup emotion in eyes
@@ -538,7 +537,8 @@ public class GirlModel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Fades both the face emotion and the happy eye shape to 0 over FACE_EMOTION_BLENDFRAMES.
+	/// Fades both the face emotion and the happy eye shape, where the eye shape has one, to 0 over
+	/// FACE_EMOTION_BLENDFRAMES.
 	/// </summary>
 	public void ClearConstantEmotion()
 	{
@@ -547,7 +547,8 @@ public class GirlModel : MonoBehaviour
 			&& GetBlendshapeValue(EmotionBlendShapeIdx) > 0f)
 		{
 			StartCoroutine(AnimateBlendshape(EmotionBlendShapeIdx, FACE_EMOTION_BLENDFRAMES, 0));
-			StartCoroutine(AnimateBlendshape(EyesEmotionBlendShapeIdx, FACE_EMOTION_BLENDFRAMES, 0));
+			if (EyesEmotionBlendShapeIdx > 0)
+				StartCoroutine(AnimateBlendshape(EyesEmotionBlendShapeIdx, FACE_EMOTION_BLENDFRAMES, 0));
 		}
 	}
 
@@ -559,7 +560,9 @@ public class GirlModel : MonoBehaviour
 			// Picked again on each call, so the level varies every time the emotion returns.
 			int targetValue = ModelSettings.GetEmotionWeight();
 			StartCoroutine(AnimateBlendshape(EmotionBlendShapeIdx, FACE_EMOTION_BLENDFRAMES, targetValue));
-			StartCoroutine(AnimateBlendshape(EyesEmotionBlendShapeIdx, FACE_EMOTION_BLENDFRAMES, targetValue));
+			// Only happy faces have happy eyes, as in SetUpFace.
+			if (EyesEmotionBlendShapeIdx > 0 && ModelSettings.faceEmotion != GirlModelSettings.FaceEmotion.Disappointed)
+				StartCoroutine(AnimateBlendshape(EyesEmotionBlendShapeIdx, FACE_EMOTION_BLENDFRAMES, targetValue));
 		}
 	}
 

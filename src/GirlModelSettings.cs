@@ -122,6 +122,7 @@ public class GirlModelSettings: ScriptableObject
 					if (numRandomTries > 20)
 					{
 						Debug.LogError("Looks like there are no valid hair models set up for random pool!");
+						numRandomTries = 0;
 						if (GirlModelsManager.Instance.DefaultGirlSettings != null && GirlModelsManager.Instance.DefaultGirlSettings.hair.isValid)
 						{
 							return GirlModelsManager.Instance.DefaultGirlSettings.hair;
@@ -177,7 +178,11 @@ public class GirlModelSettings: ScriptableObject
 				hairReferenceCache.Add(type, results);
 			}
 
-			// An empty pool makes Random.Range return 0, and indexing the empty list throws.
+			// An empty pool gives the default hair, as an unassigned race does.
+			if (hairReferenceCache[type].Count == 0)
+			{
+				return GirlModelsManager.Instance.DefaultGirlSettings.hair;
+			}
 			return hairReferenceCache[type][Random.Range(0, hairReferenceCache[type].Count)];
 		}
 
@@ -258,6 +263,6 @@ public class GirlModelSettings: ScriptableObject
 
 	public int GetEmotionWeight()
 	{
-		return randomEmotionWeight ? Random.Range(0, emotionWeight) : emotionWeight;
+		return randomEmotionWeight ? Random.Range(0, emotionWeight + 1) : emotionWeight;
 	}
 }

@@ -14,6 +14,11 @@ namespace DealOrNoDeal
             NativeShare.OnShareCompleted += onShareCompleted;
         }
 
+        private void OnDestroy()
+        {
+            NativeShare.OnShareCompleted -= onShareCompleted;
+        }
+
         public void ShareOnFb()
         {
             NativeShare.ShareText(fbUrl, string.Empty);

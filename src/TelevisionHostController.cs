@@ -212,9 +212,9 @@ namespace DealOrNoDeal
 
 			if (televisionHostQueue.Count > 0)
 			{
-				// showHost returns -1 when music is off or a line has no clip, so the wait becomes
-				// 0 seconds and the next line shows on the next frame. With a 4 s clip the wait is
-				// 5 s.
+				// showHost returns the line's clip length, music on or off, and -1 when a line has no
+				// clip, so the wait becomes 0 seconds and the next line shows on the next frame. With
+				// a 4 s clip the wait is 5 s.
 				float timeToWait = showHost(true, televisionHostQueue.Dequeue()) + 1f;
 
 				AsyncTask temp = new AsyncTask();
@@ -241,10 +241,7 @@ namespace DealOrNoDeal
 			if (this.gameViewPresentable != null)
 				this.gameViewPresentable.SetTelevisionHostState(state, text);
 
-			if (this.soundManager.MusicState)
-			{
-				length = playHostSound(text);
-			}
+			length = playHostSound(text);
 
 			return length;
 		}
@@ -271,9 +268,14 @@ namespace DealOrNoDeal
 			
 			if (audioClip != null)
 			{
+				// With music off the line is not played, but its length still times the text.
+				if (!this.soundManager.MusicState)
+				{
+					clipLength = audioClip.length;
+				}
 				// If a line is already playing, the new one waits 1 s instead of cutting it off,
 				// and that second is added to the returned length.
-				if (audioSource.isPlaying)
+				else if (audioSource.isPlaying)
 				{
 					StartCoroutine(this.playSoundAfterSeconds(1f, audioClip));
 					clipLength = audioClip.length + 1f;
@@ -345,8 +347,7 @@ namespace DealOrNoDeal
 			base.enabled = true;
 			hostState = new AsyncTask();
 
-			// Hides after the voice line. If music is off the delay is -1, which WaitForSeconds
-			// treats as no wait, so the host hides on the next frame.
+			// Hides after the voice line's length, whether or not music is on.
 			float delay = showHost(true, briefcaseChosenHostText);
 
 			autoHideCoroutine = StartCoroutine(this.hideHostFromSeconds(delay));
@@ -380,8 +381,8 @@ namespace DealOrNoDeal
 			// The text shows 0.3 s later, while the hide timer starts now, so the line stays up
 			// for about 4.7 s.
 			StartCoroutine(showHostWithDelay(0.3f, true, (isGoodRound == true) ? playedGreatHostText : playedBadHostText));
-			// Only the newest auto-hide coroutine is tracked; starting it again overwrites the
-			// reference without stopping the older one, and whichever fires first hides the host.
+			// Only the newest auto-hide coroutine is tracked; an older one that is still pending
+			// finds a newer state and leaves it alone.
 			autoHideCoroutine = StartCoroutine(hideHostFromSeconds(bankersOfferDelay));
 
 			return hostState;
@@ -603,9 +604,10 @@ namespace DealOrNoDeal
 
 		private IEnumerator hideHostFromSeconds(float seconds)
 		{
+			AsyncTask state = hostState;
 			yield return new WaitForSeconds(seconds);
 
-			hideHost();
+			if (state == hostState) hideHost();
 		}
 
 		/// <summary>

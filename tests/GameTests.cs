@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Assets.SimpleAndroidNotifications;
 using DCCommons;
 using DealOrNoDeal;
@@ -29,6 +30,9 @@ public class GameTests
 
             int mine = Holding(host, 1000000) == 1 ? 2 : 1;
             Pick(host, mine);
+            UntilState(host, GameState.OpenCases);
+            Tap(host, "InitialChosenBriefcase");
+            Assert.Equal(GameState.OpenCases, State(host));
             NoDealRounds(host, mine, 1, 9);
             Tap(host, "LastBriefcase");
             Until(host, "maybeLaterButton");
@@ -47,6 +51,17 @@ public class GameTests
             Until(host, "playButton");
             Assert.Equal("HomeView", TopView(host));
             Assert.Equal(1, Resolve<PlayerInfo>().WinCount);
+
+            // Each deal is a shuffle of the cash table in which any case can keep its table amount.
+            int kept = 0;
+            for (int deal = 0; deal < 20; deal++)
+            {
+                typeof(GameManager).GetMethod("initializeCashInBriefcases", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(host.Scene.GameManager, null);
+                Assert.Equal(host.Scene.GameManager.Cash, Cases(host).Select(c => c.Cash).OrderBy(c => c));
+                kept += Cases(host).Count(c => c.Cash == host.Scene.GameManager.Cash[c.CaseIndex - 1]);
+            }
+            Assert.True(kept > 0);
         }
     }
 
@@ -159,12 +174,17 @@ public class GameTests
     {
         using (var run = new GameRun())
         {
+            // With music off each line still shows for its voice line's length.
+            PlayerPrefs.FilePath = run.PrefsFile;
+            PlayerPrefs.SetInt("music", 0);
             Host host = run.Start(13);
             Until(host, () => Shows(host, "hostText: Welcome to the game"));
             Tap(host, "hostText");
             Assert.Contains("hostText: Welcome to the game", host.Screen());
             host.Wait(3);
             Tap(host, "hostText");
+            Assert.Contains("hostText: Hidden inside each of 26", host.Screen());
+            host.Wait(2);
             Assert.Contains("hostText: Hidden inside each of 26", host.Screen());
             Until(host, () => Shows(host, "hostText: Pick one case to keep."));
             Until(host, () => Shows(host, "hostText: You can also accept an offer"));
@@ -173,6 +193,8 @@ public class GameTests
             int mine = million == 1 ? 2 : 1;
             int cash = Case(host, mine).Cash;
             Pick(host, mine);
+            host.Wait(2);
+            Assert.Contains("hostText: This case is yours to keep", host.Screen());
             Assert.Equal(1000000, Case(host, "InitialChosenBriefcase").Cash);
             Assert.Equal(cash, Case(host, million).Cash);
             int ads = IronSource.Agent.ShownCount;

@@ -62,6 +62,7 @@ public class StageTests
                 g.ModelSettings.faceEmotion,
                 veryHappy = Weight(g, Shape.Face_VeryHappy),
                 emotion = g.ModelSettings.faceEmotion == GirlModelSettings.FaceEmotion.None ? 0 : Weight(g, (Shape)g.EmotionBlendShapeIdx),
+                happyEyes = g.EyesEmotionBlendShapeIdx < 0 ? 0 : Weight(g, (Shape)g.EyesEmotionBlendShapeIdx),
                 blink = Weight(g, Shape.Eyes_Blink),
                 jaw = g.transform.Find("Jaw").localEulerAngles.z
             }).ToArray());
@@ -78,10 +79,14 @@ public class StageTests
                     Assert.All(face, f => Assert.Equal(0f, Weight(girls[i], Shape.Face_Happy) + Weight(girls[i], Shape.Face_Disappointed)));
                     continue;
                 }
+                // A disappointed face's happy eyes only move with the very happy face.
+                if (face[0].faceEmotion == GirlModelSettings.FaceEmotion.Disappointed)
+                    Assert.All(face.Skip(1).Zip(face, (b, a) => b.happyEyes <= a.happyEyes || b.veryHappy != a.veryHappy), Assert.True);
                 int cleared = face.FindIndex(f => f.emotion < 5f);
                 Assert.True(cleared >= 0, girls[i].name);
                 if (!girls[i].ModelSettings.randomEmotionWeight) Assert.Contains(face.Skip(cleared), f => f.emotion > 65f);
             }
+            Assert.Contains(70, Enumerable.Range(0, 1000).Select(n => order.First(s => s.randomEmotionWeight).GetEmotionWeight()));
         }
     }
 
