@@ -104,6 +104,11 @@ public class HomeTests
                 host.Wait(1);
                 Assert.Equal(ads, IronSource.Agent.ShownCount);
                 Assert.Equal("GameView", TopView(host));
+
+                host = PaidStoreCheckWithoutServer(run);
+                Assert.Contains("messageText: Network Connection Error", host.Screen());
+                Assert.Contains("topPrizeText: $1,000 Cash", host.Screen());
+                Assert.False(UnityEngine.Object.FindObjectsOfType<BriefcaseLoading>(true)[0].gameObject.activeSelf);
             }
             finally
             {

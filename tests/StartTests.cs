@@ -53,6 +53,10 @@ public class StartTests
             run.Host.Wait(1);
             Assert.DoesNotContain("Network Connection Error", run.Screen());
             Assert.Contains("Register to win!", run.Screen());
+
+            HomeSteps.PaidStoreCheckWithoutServer(run);
+            Assert.Contains("messageText: Network Connection Error", run.Screen());
+            Assert.Contains("availablePlaysText: 3", run.Screen());
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Threading;
 using DealOrNoDeal.Player;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using static AccountSteps;
 
 /// <summary>Steps of the home tests: a registered player's home by sign-in, other players, entries on the server.</summary>
@@ -70,6 +71,28 @@ public static class HomeSteps
     {
         JToken[] items = Api(run, "GET", "player/tournaments/started")["items"].ToArray();
         Thread.Sleep(items.Max(i => (int)i["tournament"]["leftTime"]) * 1000 + 300);
+    }
+
+    /// <summary>A start with the store paid past the server's date but still initializing; once home has loaded the
+    /// server stops, then the store is ready, so the subscription check reaches no server.</summary>
+    public static Host PaidStoreCheckWithoutServer(GameRun run)
+    {
+        CodelessIAPStoreListener.TestMarkPaid("dond_noads_sub", System.DateTime.UtcNow.AddDays(60));
+        CodelessIAPStoreListener.initializationComplete = false;
+        try
+        {
+            Host host = run.Start();
+            host.Wait(1);
+            run.Server.Stop();
+            CodelessIAPStoreListener.initializationComplete = true;
+            host.Wait(1);
+            return host;
+        }
+        finally
+        {
+            CodelessIAPStoreListener.initializationComplete = true;
+            CodelessIAPStoreListener.TestMarkUnpaid("dond_noads_sub");
+        }
     }
 
     public static bool MusicPlaying(Host host)

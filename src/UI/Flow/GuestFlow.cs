@@ -129,8 +129,8 @@ namespace DealOrNoDeal.UI.Flow
             .OnSuccess(() =>
             {
                 // Subscription state is read only after plays update, IAP init and the
-                // subscription check have all succeeded. If IAP init or the check fails, the
-                // loading state is never cleared here.
+                // subscription check have all succeeded. If the check fails, home shows the
+                // server's state and the error.
                 iapService.Init()
                 .OnSuccess(() => 
                 {
@@ -139,6 +139,12 @@ namespace DealOrNoDeal.UI.Flow
                     {
                         homeViewPresentable.SetGuestData(guestName, iapService.IsAlreadySubscribed());
                         uiManager.SetLoadingState(false);
+                    })
+                    .OnFail((Exception error) =>
+                    {
+                        homeViewPresentable.SetGuestData(guestName, iapService.IsAlreadySubscribed());
+                        uiManager.SetLoadingState(false);
+                        showErrorPopup(error);
                     });
                 });
             })

@@ -113,8 +113,8 @@ namespace DealOrNoDeal.UI.Flow
             uiManager.SetLoadingState(true);
 
             // IAP init and the subscription check run only after loading succeeds, because SetData
-            // needs the subscription state. Their failures are not handled here, so the loading
-            // state would stay on.
+            // needs the subscription state. If the check fails, home shows the server's state and
+            // the error.
             loadData().OnSuccess(delegate
             {
                 iapService.Init().OnSuccess(delegate
@@ -123,6 +123,11 @@ namespace DealOrNoDeal.UI.Flow
                     {
                         uiManager.SetLoadingState(false);
                         homeViewPresentable.SetData(iapService.IsAlreadySubscribed());
+                    }).OnFail(delegate(Exception error)
+                    {
+                        uiManager.SetLoadingState(false);
+                        homeViewPresentable.SetData(iapService.IsAlreadySubscribed());
+                        showErrorPopup(error);
                     });
                 });
             }).OnFail(delegate(Exception error)
