@@ -92,14 +92,14 @@ public class AccountTests
         using (var run = new GameRun())
         {
             Host host = GuestHome(run);
-            Api(run, "POST", "player/auth/register", new { email = "ann@example.com", password = "secret", username = "Ann" });
+            Api(run, "POST", "player/auth/register", new { email = "ann+news@example.com", password = "secret", username = "Ann" });
             Tap(host, "prizeButton", "signInButton", "forgotPasswordButton");
 
             host.Type("emailInputField", "nobody@example.com");
             Tap(host, "sendButton");
             Assert.Equal("ForgotPasswordView", TopView(host));
             Assert.Contains("errorText: No player with email nobody@example.com", host.Screen());
-            host.Type("emailInputField", "ann@example.com");
+            host.Type("emailInputField", "ann+news@example.com");
             Tap(host, "sendButton");
             host.Wait(1);
 

@@ -90,7 +90,7 @@ namespace DealOrNoDeal.Networking.Rest.Service
             AsyncTask result = new AsyncTask();
 
             restClient
-                .Get<string,RestError>("player/auth/check/email?email=" + email)
+                .Get<string,RestError>("player/auth/check/email?email=" + Uri.EscapeDataString(email))
                 .OnSuccess((response) =>
                 {
                     result.Success();
@@ -523,7 +523,7 @@ namespace DealOrNoDeal.Networking.Rest.Service
             AsyncTask result = new AsyncTask();
 
             restClient
-                .Get<string>("player/auth/password/reset?email=" + email)
+                .Get<string>("player/auth/password/reset?email=" + Uri.EscapeDataString(email))
                 .OnSuccess((response) =>
                 {
                     result.Success();
