@@ -97,8 +97,10 @@ public class AccountTests
 
             host.Type("emailInputField", "nobody@example.com");
             Tap(host, "sendButton");
+            host.Wait(1);
             Assert.Equal("ForgotPasswordView", TopView(host));
             Assert.Contains("errorText: No player with email nobody@example.com", host.Screen());
+            Assert.NotNull(host.Find("errorTransform"));
             host.Type("emailInputField", "ann+news@example.com");
             Tap(host, "sendButton");
             host.Wait(1);
