@@ -110,7 +110,8 @@ namespace DealOrNoDeal.UI.Flow
         private void showHome()
         {
             // Handlers are removed in unsubscribeFromHomeViewPresentableEvents; returning from the
-            // winners list calls showHome again and adds them once more.
+            // winners list calls showHome again, so the earlier home view's handlers go first.
+            unsubscribeFromHomeViewPresentableEvents();
             homeViewPresentable = uiManager.ShowHomeView();
             homeViewPresentable.OnPlaySelected += prepareToStartGame;
             homeViewPresentable.OnPrizeButtonSelected += showRegisterPopup;

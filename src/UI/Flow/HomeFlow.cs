@@ -105,10 +105,12 @@ namespace DealOrNoDeal.UI.Flow
         }
         /// <summary>
         /// Events are subscribed right away, before loading ends, so the view can raise them while
-        /// the loading state is still showing.
+        /// the loading state is still showing. A home view shown before (back from the winners
+        /// list) loses its handlers first.
         /// </summary>
         private void showHome()
         {
+            unsubscribeFromHomeViewPresentableEvents();
             homeViewPresentable = uiManager.ShowHomeView();
             uiManager.SetLoadingState(true);
 
