@@ -71,7 +71,7 @@ namespace DealOrNoDeal.UI.Popups
 
         protected override void transitionShow(AsyncTask transition)
         {
-            popup.DOAnchorPosY(0, 0.3f).SetEase(Ease.OutBack);
+            popup.DOAnchorPosY(0, 0.3f).SetEase(Ease.OutBack).OnComplete(transition.Success);
         }
 
         protected override void transitionHide(AsyncTask transition)
