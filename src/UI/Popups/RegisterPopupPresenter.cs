@@ -50,12 +50,16 @@ namespace DealOrNoDeal.UI.Popups
         }
 
         /// <summary>
-        /// Shows the prize from the tournament returned by GetTournamentWithHighRetailValue. The
-        /// name appears at once, and the image loads in a coroutine on asyncProcessor.
+        /// Shows the prize from the tournament returned by GetTournamentWithHighRetailValue, if any.
+        /// The name appears at once, and the image loads in a coroutine on asyncProcessor.
         /// </summary>
         private void setPrizeInfo()
         {
-            Prize prize = tournamentService.GetTournamentWithHighRetailValue().tournament.prize;
+            Prize prize = tournamentService.GetTournamentWithHighRetailValue()?.tournament.prize;
+            if (prize == null)
+            {
+                return;
+            }
             View.SetPrizeName(prize.name);
             // The coroutine runs on asyncProcessor because the presenter is not a MonoBehaviour
             // and cannot start coroutines itself.

@@ -206,9 +206,8 @@ namespace DealOrNoDeal.Networking.Rest.Service
                }
            }
 
-           // First() throws on an empty dictionary. Unlike the entry search, there is no early
-           // check for a count of zero.
-           return value ?? tournaments.First().Value;
+           // An empty dictionary gives null, as the entry search does.
+           return value ?? tournaments.FirstOrDefault().Value;
        }
 
        public AsyncTask<List<WinnerListItemInfo>> GetTournamentWinnerList(int page, int size)
