@@ -59,20 +59,20 @@ namespace DealOrNoDeal.UI
         {
             if (drawingIn > 0)
             {
-                // The count is reduced before the format is chosen. Over 86400 seconds (a day)
+                // The count is reduced before the format is chosen. From 86400 seconds (a day)
                 // only days are shown. For example, 90061 seconds shows "1 days".
                 --drawingIn;
-                if (drawingIn > 86400)
+                if (drawingIn >= 86400)
                 {
                     drawingInFormat = "{00:%d} days";
                 }
-                else if (drawingIn > 3600)
+                else if (drawingIn >= 3600)
                 {
                     // For example, 3725 seconds shows "1h 2m 5s". The %h and %m specifiers show
                     // only that component, never the total.
                     drawingInFormat = @"{0:%h}h {00:%m}m {00:%s}s";
                 }
-                else if (drawingIn > 60)
+                else if (drawingIn >= 60)
                 {
                     drawingInFormat = @"{00:%m}m {00:%s}s";
                 }
