@@ -64,9 +64,9 @@ namespace DealOrNoDeal.UI.Popups
             using (var www = new WWW(url))
             {
                 yield return www;
-                // The texture is passed on whatever the download result, including when the
-                // request failed.
-                result?.Invoke(www.texture);
+                // A failed request passes null, so the winner picture falls back to the default
+                // avatar.
+                result?.Invoke(string.IsNullOrEmpty(www.error) ? www.texture : null);
                 www.Dispose();
             }
         }
